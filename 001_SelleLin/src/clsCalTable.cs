@@ -48,7 +48,8 @@ namespace SelleLin
 			Dt_Descr = cal.Dt_Descr;
 			Dt_Gain = cal.Dt_Gain;
 			Dt_RCgain = cal.Dt_RCgain;
-			Dt_RCgain = cal.Dt_RCgain;
+			RCgain = cal.RCgain;
+			Channel = cal.Channel;
 			Dt_Slot = cal.Dt_Slot;
 			Dt_UOM = cal.Dt_UOM;
 			// Copy duplicates both the schema and the rows. A null grid stays null.

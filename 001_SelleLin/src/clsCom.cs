@@ -528,7 +528,7 @@ namespace SelleLin
                     }
                     else
                     {
-                        ftstatus = ftdi.Write(data[offSet..], data.Length - offSet, ref bytesT);
+                        ftstatus = ftdi.Write(data.X_SubArray(offSet), data.Length - offSet, ref bytesT);
                     }
                     if (ftstatus != FTDI.FT_STATUS.FT_OK) return 1;
                     if ((bytesT) < (data.Length - offSet)) return 1;
@@ -546,7 +546,7 @@ namespace SelleLin
         /// then, else (false, "") on timeout. An empty send skips writing and just waits on
         /// already-queued input.
         /// </summary>
-        public async Task<(bool, string)> SendExpect(string send, string expect, int timeOut = 1500)
+        public async Task<(bool rtn, string R1)> SendExpect(string send, string expect, int timeOut = 1500)
         {
             if(openState != E_OpenState.Open) return ExpectFailed("Expect called on closed port");
 
@@ -588,7 +588,7 @@ namespace SelleLin
             else
             {
                 // Waits 2000 ms regardless of timeOut.
-                return await qSerRXcli.dqTimed(2000);
+                return await qSerRXcli.X_dqTimed(2000);
             }
         }
         public async Task<string> ReadLnDirect(int timeOut = 1500)

@@ -1,5 +1,4 @@
 using System.IO.Ports;
-using System.Runtime.InteropServices.JavaScript;
 using System.Text;
 using System.Windows.Forms.DataVisualization.Charting;
 using MathNet.Numerics;

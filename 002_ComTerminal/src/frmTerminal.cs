@@ -112,7 +112,7 @@ namespace ComTerminal
 
 		private bool isComOpen()
 		{
-			if (com?.openState == clsCom.E_OpenState.opened)
+			if (com?.openState == clsCom.E_OpenState.Open)
 				return true;
 			MessageBox.Show("Com port closed");
 			return false;
@@ -120,7 +120,7 @@ namespace ComTerminal
 
 		private void txtTerm_KeyPress(object sender, KeyPressEventArgs e)
 		{
-			if (com?.openState != clsCom.E_OpenState.opened)
+			if (com?.openState != clsCom.E_OpenState.Open)
 				return;
 			// Typed characters go only to the port; txtTerm shows only received data.
 			e.Handled = true;
@@ -261,7 +261,7 @@ namespace ComTerminal
 			while (true)
 			{
 				// The loop also ends when the port leaves the opened state by some other path.
-				if (btn.X_Canceled(true) || (com.openState != clsCom.E_OpenState.opened))
+				if (btn.X_Canceled(true) || (com.openState != clsCom.E_OpenState.Open))
 					break;
 
 				if (com.qSerRXdirect.Reader.Count > 0)
@@ -418,7 +418,7 @@ namespace ComTerminal
 			// Waits at most ten polls of 9 ms for the UDP loop to report Run.
 			for (int i = 0; i < 10; i++)
 			{
-				if (clsCom.WifiLoopState == Util.E_loopState.Run)
+				if (clsCom.WifiLoopState == Util.E_loopState.run)
 					break;
 				await Task.Delay(9);
 			}
@@ -429,11 +429,11 @@ namespace ComTerminal
 					MessageBox.Show(msg);
 				lblPCrssi.X_Reset();
 				btn.X_Reset();
-				clsCom.WifiLoopState = Util.E_loopState.Idle;
+				clsCom.WifiLoopState = Util.E_loopState.off;
 				return rtn;
 			}
 
-			if (clsCom.WifiLoopState != Util.E_loopState.Run)
+			if (clsCom.WifiLoopState != Util.E_loopState.run)
 				o("WiFi loop failed to start");
 
 			// --- Loop -----
@@ -489,7 +489,7 @@ namespace ComTerminal
 		private async Task<int> WiFiUDPscan()
 		{
 			// output UDP packets
-			while (clsCom.WifiLoopState == Util.E_loopState.Run)
+			while (clsCom.WifiLoopState == Util.E_loopState.run)
 			{
 				await Task.Delay(100);
 				txt_debug.Text = clsCom.dicWiFiRx.Count.ToString();

@@ -1,0 +1,11 @@
+namespace ComTerminal
+{
+	internal static class Program
+	{
+		[STAThread]
+		static void Main()
+		{
+			Application.Run(new frmTerminal());
+		}
+	}
+}
