@@ -434,7 +434,7 @@ namespace ComTerminal
 			}
 
 			if (clsCom.WifiLoopState != Util.E_loopState.run)
-				o("WiFi loop failed to start");
+				return o("WiFi loop failed to start");
 
 			// --- Loop -----
 
