@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO.Ports;
 using System.Text;
+using Stubs;
 
 namespace FTD2XX_NET
 {
@@ -35,18 +36,7 @@ namespace FTD2XX_NET
         /// <summary>The FTDI_DEVICES entries as (description, device path), in order.</summary>
         private static List<KeyValuePair<string, string>> Devices()
         {
-            var list = new List<KeyValuePair<string, string>>();
-            string env = Environment.GetEnvironmentVariable("FTDI_DEVICES") ?? "";
-            foreach (string entry in env.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                int eq = entry.LastIndexOf('=');
-                if (eq <= 0 || eq == entry.Length - 1)
-                {
-                    continue;
-                }
-                list.Add(new KeyValuePair<string, string>(entry.Substring(0, eq).Trim(), entry.Substring(eq + 1).Trim()));
-            }
-            return list;
+            return DevicePaths.Read("FTDI_DEVICES");
         }
 
         public FT_STATUS GetNumberOfDevices(ref uint devcount)

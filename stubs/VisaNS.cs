@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.IO.Ports;
 using System.Linq;
 using System.Text;
+using Stubs;
 using System.Text.RegularExpressions;
 
 namespace NationalInstruments.VisaNS
@@ -27,18 +28,7 @@ namespace NationalInstruments.VisaNS
         /// <summary>The VISA_RESOURCES entries as (resource name, device path), in order.</summary>
         private static List<KeyValuePair<string, string>> Resources()
         {
-            var list = new List<KeyValuePair<string, string>>();
-            string env = Environment.GetEnvironmentVariable("VISA_RESOURCES") ?? "";
-            foreach (string entry in env.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                int eq = entry.LastIndexOf('=');
-                if (eq <= 0 || eq == entry.Length - 1)
-                {
-                    continue;
-                }
-                list.Add(new KeyValuePair<string, string>(entry.Substring(0, eq).Trim(), entry.Substring(eq + 1).Trim()));
-            }
-            return list;
+            return DevicePaths.Read("VISA_RESOURCES");
         }
 
         /// <summary>Pattern: '?' matches one character, '*' any run; case-insensitive.</summary>
