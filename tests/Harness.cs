@@ -23,6 +23,11 @@ namespace Tests
             var t = new Thread(() =>
             {
                 var host = new Form { ShowInTaskbar = false, Text = "host" };
+                // Mono posts every await continuation to one static control, made on the first UI
+                // thread: point it at a control of this thread.
+                var invoker = new Control();
+                invoker.CreateControl();
+                typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, invoker);
                 var closer = new System.Windows.Forms.Timer { Interval = 50 };
                 closer.Tick += (s, e) => CloseModals(host);
                 host.Load += async (s, e) =>

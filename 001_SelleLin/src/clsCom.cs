@@ -506,7 +506,7 @@ namespace SelleLin
         /// </summary>
         public int WriteBA(byte[] data, int offSet = 0, int bytesToSend = -1)
         {
-            if (bytesToSend < 0) bytesToSend = data.Length;
+            if (bytesToSend < 0) bytesToSend = data.Length - offSet;
             if (bytesToSend == 0) return 0;// no error - nothing to send
             if (openState != E_OpenState.Open) return 1;
             switch (Connect.comType)
