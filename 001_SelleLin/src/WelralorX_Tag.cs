@@ -39,7 +39,7 @@ public static class X_tagTab {
             return -1;
         }
         if (chgTabs)
-            tc.SelectedIndex = ndx;
+            tc.SelectedTab = tag.TabA[ndx];
         return ndx;
     }
     /// <summary>

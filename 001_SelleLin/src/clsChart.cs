@@ -446,7 +446,7 @@ namespace SelleLin
         {
             // With no selection the chart falls back to slot 0, which the overload below resolves
             // to the current table.
-            if (cmb.SelectedIndex < 0){ DisplayCal(dms, 0); return; }
+            if (cmb.SelectedIndex < 0){ DisplayCal(dms, 0, uom); return; }
             
             int slot = dms.C.calTable.Val;
             if (cmb.SelectedItem != null) { slot = ((clsCalTable)cmb.SelectedItem).Slot; }
