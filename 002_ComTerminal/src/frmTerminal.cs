@@ -415,7 +415,7 @@ namespace ComTerminal
 
 			clsCom.UdpQ_TxRx_loop(WiFiDataUpdate);
 
-			// Waits at most ten polls of 9 ms for the UDP loop to report Run.
+			// Waits at most ten polls of 9 ms for the UDP loop to report run.
 			for (int i = 0; i < 10; i++)
 			{
 				if (clsCom.WifiLoopState == Util.E_loopState.run)
@@ -484,7 +484,7 @@ namespace ComTerminal
 		}
 		/// <summary>
 		/// Started from a click handler, so it resumes on the UI thread. It drains each sensor's
-		/// channel every 100 ms and stops once the scan's cleanup sets the loop state to Idle.
+		/// channel every 100 ms and stops once the scan's cleanup sets the loop state to off.
 		/// </summary>
 		private async Task<int> WiFiUDPscan()
 		{
