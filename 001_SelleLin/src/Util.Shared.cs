@@ -286,12 +286,17 @@ namespace SelleLin
         public static List<Control> FindControls(Control container, string prefix, string suffix = "")
         {
             List<Control> lst = new List<Control>();
-            foreach (Control c in container.Controls)
-            {
-                if (c.Name.StartsWith(prefix) && c.Name.EndsWith(suffix)) lst.Add(c);
-                lst.AddRange(FindControls(c, prefix, suffix));
-            }
+            addControls(container);
             return lst.OrderBy(c => c.Name, StringComparer.Ordinal).ToList();
+
+            void addControls(Control parent)
+            {
+                foreach (Control c in parent.Controls)
+                {
+                    if (c.Name.StartsWith(prefix) && c.Name.EndsWith(suffix)) lst.Add(c);
+                    addControls(c);
+                }
+            }
         }
         /// <summary>
         /// Green down to -60 dBm, yellow down to -75, red below or for no reading (0).
@@ -322,8 +327,11 @@ namespace SelleLin
             Size fit = new Size(c.Width - 4, c.Height - 2);
             while (size > 6f)
             {
-                Size sz = TextRenderer.MeasureText(c.Text, new Font(c.Font.FontFamily, size, c.Font.Style));
-                if (sz.Width <= fit.Width && sz.Height <= fit.Height) break;
+                using (Font f = new Font(c.Font.FontFamily, size, c.Font.Style))
+                {
+                    Size sz = TextRenderer.MeasureText(c.Text, f);
+                    if (sz.Width <= fit.Width && sz.Height <= fit.Height) break;
+                }
                 size -= 0.5f;
             }
             c.Font = new Font(c.Font.FontFamily, size, c.Font.Style);
