@@ -164,7 +164,9 @@ public class ControlTests
         g.UImodChanged = false;
         dgv.CurrentCell = dgv.Rows[1].Cells[0];
         g.DeleteRow(dgv);
-        Assert.Equal((true, 3), (g.UImodChanged, dgv.Rows.Count));
+        Assert.Equal((true, 3, 2), (g.UImodChanged, dgv.Rows.Count, g.CT.Dt.Rows.Count));
+        Assert.True(g.CT.fromDt());
+        Assert.Equal(new[] { 0.1, 0.3 }, g.CT.Pnts.Select(p => Math.Round(p.Distance.ToDbl(E_UOM.mm), 9)));
         clsChart.dgvTemplateCal(dgv);
         Assert.Equal("G6 F6 ##0", string.Join(" ", dgv.Columns.Cast<DataGridViewColumn>().Select(c => c.DefaultCellStyle.Format)));
         form.Close();
@@ -241,6 +243,27 @@ public class ControlTests
         gb.Text = "x";
         await lb.update_Controls();
         Assert.Equal(("0.000", "30.00", 10, 20, "20"), (a.Text, b.Text, da.C.gain.ValW, db.C.gain.ValW, gb.Text));
+    });
+
+    [Fact]
+    public void L16_LinkControls_TwoCallsEitherOrder_UntouchedKeepsChannel2() => Ui.Run(async () =>
+    {
+        foreach (bool dmsFirst in new[] { true, false })
+        {
+            var pnl = new Panel();
+            TextBox gain2 = Add<TextBox>(pnl, "txtX_gain2");
+            TrackBar trb2 = Add<TrackBar>(pnl, "trbX_gain2");
+            trb2.Maximum = 100;
+            Label dpeak2 = Add<Label>(pnl, "lblX_Dpeak2");
+            ComboBox uom = Add<ComboBox>(pnl, "cmbX_uom");
+            clsDMS dms = Dms("gain2 60 Dpeak2 12.5 uom mI");
+            var link = new clsDMSlinkControl();
+            if (dmsFirst) { link.Init(dms); link.Init(null, pnl); }
+            else { link.Init(null, pnl); link.Init(dms); }
+            Assert.Equal(("60", 60, "12.50000", E_UOM.mI), (gain2.Text, trb2.Value, dpeak2.Text, (E_UOM)uom.SelectedItem));
+            await link.update_Controls();
+            Assert.Equal((60, 12.5, E_UOM.mI, false), (dms.C.gain2.ValW, dms.C.Dpeak2.Val, dms.C.uom.ValW, dms.C.configWrPending()));
+        }
     });
 
     [Fact]

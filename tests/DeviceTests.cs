@@ -324,10 +324,17 @@ namespace Tests
             }
         }
 
+        // A GC echoing each command before its answer: the rest of the IDN line follows the echo 50 ms later.
         static Pty GcDevice(bool idn = true)
         {
             int n = 0;
-            return Device("\n", c => c == "/idn" && idn ? "/idn GC-dev 1.0\r\n" : c == "/test ND" ? $"/test ND ' num={n * 10},den={n++ * 100},unkwn=-1\r\n" : null);
+            Pty? pty = null;
+            pty = Device("\n", c =>
+            {
+                if (c == "/idn" && idn) { pty!.Send("/idn"); Thread.Sleep(50); return " GC-dev 1.0\r\n"; }
+                return c == "/test ND" ? $"/test ND ' num={n * 10},den={n++ * 100},unkwn=-1\r\n" : null;
+            });
+            return pty;
         }
 
         [Fact]
@@ -360,15 +367,17 @@ namespace Tests
             Assert.Equal("/idn\n/idn\n", pty.Received);
         }
 
-        // A Keithley 2700 with a scanner: channel 1 reads 1.25 V, others -0.25 V; routing to badChannel fails syst:err?.
+        // A Keithley 2700 with a scanner card of channels @101 to @120: channel 1 reads 1.25 V, 12 reads 7.5 V, others
+        // -0.25 V; routing to another channel or to badChannel fails syst:err?.
         static Pty K2700(string idn = "KEITHLEY INSTRUMENTS INC.,MODEL 2700,4,B09", string badChannel = "none")
         {
             string ch = "";
             return Device("\r\n", c =>
             {
                 if (c.StartsWith("rout:close")) ch = c;
-                return c == "*idn?" ? idn + "\n" : c == "syst:err?" ? (ch.Contains(badChannel) ? "-221,\"Settings conflict\"\n" : "0,\"No error\"\n")
-                    : c == "read?" ? (ch.Contains("@101") ? "+1.250000E+00\n" : "-2.500000E-01\n") : null;
+                bool bad = ch != "" && (ch.Contains(badChannel) || !Regex.IsMatch(ch, @"\(@1(0[1-9]|1\d|20)\)$"));
+                return c == "*idn?" ? idn + "\n" : c == "syst:err?" ? (bad ? "-221,\"Settings conflict\"\n" : "0,\"No error\"\n")
+                    : c == "read?" ? (ch.Contains("@101") ? "+1.250000E+00\n" : ch.Contains("@112") ? "+7.500000E+00\n" : "-2.500000E-01\n") : null;
             });
         }
 
@@ -376,8 +385,10 @@ namespace Tests
         public void L5_DMM_K2700AndS3055_InitAndRead()
         {
             using var k = K2700();
-            using var s = new Pty();
-            s.On("*IDN?\n", "Siglent Technologies,SDM3055,SDM35HBX,1.01\n").On("read?", "0.125\n");
+            // An SDM3055 on VISA answering a terminated read? with the voltage it is set to.
+            double volts = 1.25;
+            using var s = Device("\n", c => c == "*IDN?" ? "Siglent Technologies,SDM3055,SDM35HBX,1.01\n" : c == "read?" ? $"{volts}\n" : null);
+            using var env = Env("VISA_RESOURCES", "USB0::0xF4EC::0x1206::SDMdev::INSTR=" + s.Path);
             Ui.Run(async () =>
             {
                 var dmm = new clsDMM();
@@ -390,18 +401,20 @@ namespace Tests
                 var cmbCom = new ComboBox();
                 var cmbType = new ComboBox();
                 form.Controls.AddRange(new Control[] { cmbCom, cmbType });
-                cmbCom.Items.Add(Rs(s));
+                cmbCom.Items.Add(Visa("USB0::0xF4EC::0x1206::SDMdev::INSTR"));
                 cmbCom.SelectedIndex = 0;
                 clsDMM.cmbLoad(cmbType, clsDMM.E_DMMtype.S3055);
                 Assert.Equal(clsDMM.E_DMMtype.S3055, clsDMM.cmbRead(cmbType));
                 var sdm = new clsDMM();
                 Assert.True(await sdm.Init(cmbCom, cmbType));
-                Assert.Equal(0.125, await sdm.GetVoltMeter());
+                Assert.Equal(1.25, await sdm.GetVoltMeter());
+                volts = -2.5;
+                Assert.Equal(-2.5, await sdm.GetVoltMeter());
                 await sdm.Com.Close();
             });
             Assert.Empty(Ui.Messages);
             Assert.EndsWith("rout:close (@101)\r\nsyst:err?\r\nread?\r\n", k.Received);
-            Assert.Equal("*IDN?\nread?read?", s.Received);
+            Assert.Equal("*IDN?\nread?\nread?\nread?\nread?\n", s.Received);
         }
 
         [Fact]
@@ -415,7 +428,8 @@ namespace Tests
                 Assert.Equal(1.25, await dmm.GetVoltMeter(1));
                 Assert.Equal(1.25, await dmm.GetVoltMeter(1));
                 Assert.Equal(-0.25, await dmm.GetVoltMeter(2));
-                Assert.Equal((3, 2, 3), (Regex.Matches(k.Received, "format:elem").Count, Regex.Matches(k.Received, "rout:close").Count, Regex.Matches(k.Received, "read\\?").Count));
+                Assert.Equal(7.5, await dmm.GetVoltMeter(12));
+                Assert.Equal((4, 3, 4), (Regex.Matches(k.Received, "format:elem").Count, Regex.Matches(k.Received, "rout:close").Count, Regex.Matches(k.Received, "read\\?").Count));
                 Assert.Equal(0.0, await dmm.GetVoltMeter(3));
                 await dmm.Com.Close();
             });
@@ -565,8 +579,8 @@ namespace Tests
             using var pty = Neat();
             Ui.Run(async () =>
             {
-                var st = new clsStage { StageType = clsStage.E_stageType.NEAT };
-                Assert.True(await st.Init(Rs(pty)));
+                var st = new clsStage();
+                Assert.True(await st.Init(Rs(pty), clsStage.E_stageType.NEAT));
                 Assert.Equal(25.4, await st.ReadMM(), 6);
                 Assert.True(await st.Home(false));
                 Assert.Equal(0.0, await st.ReadMils());

@@ -172,6 +172,8 @@ namespace Tests
         {
             try { socat.Kill(); socat.WaitForExit(2000); } catch (Exception) { }
             try { peer.Dispose(); } catch (Exception) { }
+            // socat killed outright leaves its links behind; a stale one in /dev would show up in Com Scan.
+            try { File.Delete(Path); } catch (Exception) { }
         }
     }
 }

@@ -106,10 +106,10 @@ namespace SelleLin
     private async Task<double> GetVoltMeterS3055(bool waitStabil = false)
       {
       double rVal = -1.0;
-      Com.Write("read?");
-      await Com.ReadLnDirect(1500);
-      Com.Write("read?");
-      string str = await Com.ReadLnDirect(1500);
+      Com.WriteLn("read?");
+      await Com.ReadLn(1500);
+      Com.WriteLn("read?");
+      string str = await Com.ReadLn(1500);
 
       rVal = 0.0;
       double.TryParse(str.Trim(), out rVal);
@@ -135,9 +135,9 @@ namespace SelleLin
 
         if (ch > 0)
           {
-          // Channel text is "10" followed by ch, e.g. ch 3 gives @103; the 300 ms pause lets the
-          // relay settle before the error queue is checked.
-          Com.Write($"rout:close (@10{ch:0})\r\n");
+          // Channel text is "1" followed by ch in two digits, e.g. ch 3 gives @103 and ch 12 gives
+          // @112; the 300 ms pause lets the relay settle before the error queue is checked.
+          Com.Write($"rout:close (@1{ch:00})\r\n");
           await Task.Delay(300);
 
           Com.RXclear();

@@ -34,11 +34,9 @@ namespace SelleLin
             // stores what it was given, so a later call can supply the rest.
             if (DMS == null || Container == null) return;
 
-            TtoLbl.linkDisplayControls(container, Xsuffix);
-            ConfigCntr.linkConfigControls(container, Xsuffix);
-            // Passes the argument, not the stored DMS, so a call that leaves dms null but relies
-            // on a stored one resets the config controls to their empty state.
-            ConfigCntr.init(dms);
+            TtoLbl.linkDisplayControls(Container, Xsuffix);
+            ConfigCntr.linkConfigControls(Container, Xsuffix);
+            ConfigCntr.init(DMS);
         }
         //======================================
         private class clsTtolabel
@@ -278,6 +276,9 @@ namespace SelleLin
                 // Minimum..Maximum.
                 if (trbGain != null) trbGain.Value = dms.C.gain.Val;
                 if (lblDpeak != null) lblDpeak.Text = dms.C.Dpeak.Val.X_toStr(8);
+                if (txtGain2 != null) txtGain2.Text = dms.C.gain2.Val.ToString();
+                if (trbGain2 != null) trbGain2.Value = dms.C.gain2.Val;
+                if (lblDpeak2 != null) lblDpeak2.Text = dms.C.Dpeak2.Val.X_toStr(8);
                 // The unit list is reloaded before the stored unit is selected, so SelectedItem
                 // matches an item in the new list.
                 if (cmbUOM != null) { clsUOM.cmbLoad(cmbUOM, clsUOM.E_UOM.mm); cmbUOM.SelectedItem = dms.C.uom.Val; }

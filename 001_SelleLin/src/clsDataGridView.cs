@@ -68,7 +68,7 @@ public class clsDataGridView {
             return;
         // Removes only the row of the first selected cell, even when several rows are selected.
         var row = dgv.SelectedCells[0].OwningRow;
-        dgv.Rows.Remove(row);
+        if (row.DataBoundItem is System.Data.DataRowView drv) drv.Delete(); else dgv.Rows.Remove(row);
         UImodChanged = true;
     }
     public void DataGridEvents(System.Windows.Forms.DataGridView dgv) {

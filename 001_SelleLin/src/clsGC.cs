@@ -34,8 +34,9 @@ namespace SelleLin
           { return await Finish("GC IDN Fail", false); }
         }
 
-      // The receive queue is cleared so the first ND reply is not mistaken for leftover IDN
-      // output.
+      // The rest of the IDN line is taken, then the receive queue is cleared so the first ND
+      // reply is not mistaken for leftover IDN output.
+      await Com.ReadLn(1500);
       Com.RXclear();
       Com.WriteLn("/test ND"); // num den unknw
       // Reads and discards one ND answer to prime the device.

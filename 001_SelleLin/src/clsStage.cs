@@ -21,6 +21,7 @@ public class clsStage
     public async Task<bool> Init(clsComConnect comCon, E_stageType stage = E_stageType.none)
     {
         if (stage == E_stageType.none) stage = StageType;
+        StageType = stage;
         ComCon = comCon;
         // Any previous port is closed first, so calling Init again reopens the link on the new
         // connection.
