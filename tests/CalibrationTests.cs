@@ -1,4 +1,5 @@
 using System.Data;
+using System.Globalization;
 using System.Windows.Forms.DataVisualization.Charting;
 using SelleLin;
 using Xunit;
@@ -66,6 +67,8 @@ public class CalibrationTests
             Assert.Equal("Regression: Start/End out of range", ln.Regression(0, 12, true, 0).Status);
             ln.RegAuto(5, 5, true, 0, false, LineC.SideSelect.Near, false);
             Assert.Equal(-1, ln.RegAuto(0, 30, true, 0, false, LineC.SideSelect.Near, false).Startpt);
+            Assert.Equal("RegAuto: Not enough points in cal table for auto mode- >=5 points needed",
+                Line(0, 10, 1, 12, 2, 14, 3, 16, 4, 18, 5, 20).RegAuto(0, 5, false, 0, false, LineC.SideSelect.Near, true).Status);
         });
         Assert.Equal(new[] { "Regression: Less than 2 points error", "Regression: Start/End out of range",
             "RegAuto: Less than 2 points error:start/end=5/5", "RegAuto: Start/End out of range:start/end=0/30" }, Ui.Messages);
@@ -177,6 +180,7 @@ public class CalibrationTests
         DataTable dt = cal.toDT(E_UOM.mm);
         dt.Rows.Add(0.0, 0.0, 0u);
         dt.Rows.Add(0.0, 0.0, 7u);
+        dt.Rows.Add(dt.NewRow());                      // a new grid row, its cells empty
         Assert.True(cal.fromDt());
         Assert.Equal(new[] { 101, 102, 103, 7 }, cal.Pnts.Select(p => p.snr));
         dt.Rows.Clear();
@@ -217,6 +221,10 @@ public class CalibrationTests
         c.SSID.ValW = "Office-8";
         Assert.True(c.configWrPending(true));
         Assert.Equal(new[] { "setFactoryConfig SSID \"Office-8\"" }, c.strBldSetCmd(255, true));
+        c = Config("Config uom mm");
+        c.uom.ForceSet = true;
+        Assert.True(c.configWrPending());
+        Assert.Equal(new[] { "setConfig uom mm" }, c.strBldSetCmd());
     }
 
     [Fact]
@@ -257,8 +265,14 @@ public class CalibrationTests
         Assert.Equal((true, false), (synched, c.gain.Synched()));
         c.gain.ValW = c.gain.Val;
         c.gain.ForceSet = c.sign.ForceSet = true;
-        // int: stays forced; string: forced once
-        Assert.Equal((false, false, false, true), (c.gain.Synched(), c.gain.Synched(), c.sign.Synched(), c.sign.Synched()));
+        // int and string alike: forced until cleared
+        Assert.Equal((false, false, false, false), (c.gain.Synched(), c.gain.Synched(), c.sign.Synched(), c.sign.Synched()));
+        Ui.Run(async () =>
+        {
+            // a comma-decimal culture: the device's dot values still read and write with a dot
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Assert.Equal((true, 2.5, "2.500000E+000"), (c.Dpeak.setValstr("2.5"), c.Dpeak.Val, c.Dpeak.getValstr()));
+        });
     }
 
     [Fact]

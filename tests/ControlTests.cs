@@ -204,6 +204,7 @@ public class ControlTests
         var pnl = new Panel();
         foreach (string n in new[] { "temp", "snr100", "distn", "rssi", "angleX" }) Add<Label>(pnl, "lblX_" + n);
         var prb = Add<ProgressBar>(pnl, "prbX_snr100");
+        var tempPrb = Add<ProgressBar>(pnl, "prbX_temp");
         var gain = Add<TextBox>(pnl, "txtX_gain");
         ComboBox uom = Add<ComboBox>(pnl, "cmbX_uom"), cals = Add<ComboBox>(pnl, "cmbX_cals"), avg = Add<ComboBox>(pnl, "cmbX_avg");
         clsDMS dms = Dms("gain 50 uom mI calTable 5 avgMax 3 avg 2 sampleClkPer 96E-06 snrMax 1000");
@@ -215,6 +216,10 @@ public class ControlTests
         await link.update_Controls();
         Assert.Equal("25.50|42.00|50.00000|-50| 180", string.Join("|", pnl.Controls.OfType<Label>().Select(l => l.Text)));
         Assert.Equal((42, Util.Colors.Green), (prb.Value, Ui.Find<Label>(pnl, "lblX_rssi").BackColor));
+        t.temp = -5;                                   // below the bar: shown at its minimum
+        dms.qTlast.Writer.TryWrite(t);
+        await link.update_Controls();
+        Assert.Equal(0, tempPrb.Value);
 
         gain.Text = "70";
         uom.SelectedItem = E_UOM.mm;
@@ -288,6 +293,10 @@ public class ControlTests
             Assert.Equal(("Ran Adj RC", 2.05), (Names(s), Math.Round(OTdata.cht.Cht.ChartAreas[0].AxisY.Maximum, 6)));
             // RC: peak 2.05 V over the largest Adj/Ran ratio 3
             Assert.Equal(new[] { 10, 20, 30, 1.025, 2.05, 0.5125, 0.341667, 0.341667, 2.05 }, XY(s[0]).Concat(XY(s[2]).Skip(3)));
+            // a dark first sample: no ratio, the others as before
+            OTdata.lstOTpnt.Insert(0, new clsOTpnt { X = new DistUOM(0, E_UOM.mI), RanAdc = 0, AdjAdc = 0x100000 });
+            Assert.True(OTdata.OTgainUpdate(20, 40, txt[0], txt[1], txt[2]) && OTdata.chtUpdate());
+            Assert.Equal(new[] { 0, 0.341667, 0.341667, 2.05 }, XY(OTdata.cht.Cht.Series[2]).Skip(4));
         }
         finally
         {
@@ -372,6 +381,12 @@ public class ControlTests
             num.Value = 12.7m;
             Assert.Equal((8m, 12), (n8, trb.Value));
             new TrackBar().X_getTagTrb();
+
+            var range = Add<ComboBox>(pnl, "cmbRange");
+            range.X_enabled(false);
+            range.X_enabled(false);
+            range.X_enabled(true);
+            Assert.Empty(pnl.Controls.OfType<TextBox>());
         });
         Assert.Equal(new[] { "error: trackbar init without textbox" }, Ui.Messages);
     }

@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.Globalization;
 using System.Net;
 using System.Reflection;
 using System.Text;
@@ -89,6 +90,13 @@ namespace Tests
                 com.Esp32BL();
                 Assert.True(com.com.RtsEnable && !com.com.DtrEnable);
                 Assert.True(await Ui.Until(() => com.com.DtrEnable && !com.com.RtsEnable));
+                // reopened from a box selecting VISA: the serial port is closed first
+                var old = com.com;
+                var visaCmb = new ComboBox();
+                visaCmb.Items.Add(items.Single(c => c.comType == eComTypes.VISA));
+                visaCmb.SelectedIndex = 0;
+                Assert.True(await com.Open(visaCmb));
+                Assert.False(old.IsOpen);
                 await com.Close();
                 Assert.Equal((clsCom.E_OpenState.Closed, false, false), (com.openState, com.SerRxLoopRunning, com.com.IsOpen));
             });
@@ -318,7 +326,7 @@ namespace Tests
             }
             using (var pty = Grace(speeds, "2.700"))
             {
-                Assert.Equal((0, ""), GraceRun(pty, true));
+                Assert.Equal((1, ""), GraceRun(pty, true));
                 Assert.Equal(new[] { "downgrade to firmware 2.615" }, Ui.Messages);
                 Assert.DoesNotContain("/1y", pty.Received);
             }
@@ -391,6 +399,8 @@ namespace Tests
             using var env = Env("VISA_RESOURCES", "USB0::0xF4EC::0x1206::SDMdev::INSTR=" + s.Path);
             Ui.Run(async () =>
             {
+                // a comma-decimal culture: the meters still answer with a dot
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
                 var dmm = new clsDMM();
                 Assert.True(await dmm.Init(Rs(k), clsDMM.E_DMMtype.K2700));
                 Assert.Equal(19200, dmm.Com.com!.BaudRate);
@@ -485,6 +495,7 @@ namespace Tests
                 Assert.Equal((100.0, 2.0, 0.0), (sg.Freq, sg.Vpp, sg.Offset));
                 await sg.Com.Close();
                 Assert.False(await sg.Init(Rs(other)));
+                Assert.Equal((double.NaN, 100.0), (await sg.Freq_get(), sg.Freq));     // no reply
                 await sg.Com.Close();
             });
             Assert.Equal(new[] { "freq set error: set:1000 confirm:100", "Vpp set error. set:3 confirm:2", "Offset set error. set:0.5 confirm:0" }, Ui.Messages);
@@ -525,6 +536,9 @@ namespace Tests
                 Assert.True(await sc.Full_Write(clsScope.E_CH.CH1, clsScope.E_coupling.AC, 2e-3, 0.5, -0.25, 0.1));
                 Assert.True(sc.change_flag);
                 Assert.Equal((clsScope.E_coupling.AC, 2e-3, 0.5, -0.25, 0.1), (sc.Coupling[0], sc.Sdiv, sc.Vdiv[0], sc.Offset[0], sc.TrigLvl));
+                // channel 2 keeps its own cache, so the same values are still sent to it
+                Assert.True(await sc.Full_Write(clsScope.E_CH.CH2, clsScope.E_coupling.AC, 2e-3, 0.5, -0.25, 0.1));
+                Assert.Equal((true, clsScope.E_coupling.AC, 0.5, -0.25), (sc.change_flag, sc.Coupling[1], sc.Vdiv[1], sc.Offset[1]));
                 var chart = new Chart();
                 chart.ChartAreas.Add(new ChartArea("ChartArea1"));
                 chart.Legends.Add(new Legend("Legend1"));
@@ -599,7 +613,13 @@ namespace Tests
         [Fact]
         public void L8_Stage_AirMoves_RangeLimits_NeatSilent()
         {
-            using var air = Device("\r", c => c.StartsWith("MA ") ? "!" : null);
+            int moves = 0;
+            using var air = Device("\r", c =>
+            {
+                if (!c.StartsWith("MA ")) return null;
+                if (moves++ == 0) Thread.Sleep(2500);          // the first move takes 2.5 s
+                return "!";
+            });
             using var neat = Neat();
             using var mute = new Pty();
             Ui.Run(async () =>
@@ -607,6 +627,7 @@ namespace Tests
                 var st = new clsStage();
                 Assert.True(await st.Init(Rs(air, 19200), clsStage.E_stageType.AIR));
                 Assert.Equal(9600, st.Com.com!.BaudRate);
+                Assert.Equal(0, await st.GotoMills(100));      // position unknown: waits as for the full range
                 Assert.True(await st.Home(false));
                 Assert.Equal(0, await st.GotoMills(100));
                 Assert.Equal(100.0, await st.ReadMils());
@@ -618,7 +639,7 @@ namespace Tests
                 Assert.False(await st.Init(Rs(mute)));
                 Assert.Equal(clsCom.E_OpenState.Closed, st.Com.openState);
             });
-            Assert.Equal("STOP\rPFBOFF 0\rMA 0 3 1\rMA -127000 3 1\r", air.Received);
+            Assert.Equal("MA -127000 3 1\rSTOP\rPFBOFF 0\rMA 0 3 1\rMA -127000 3 1\r", air.Received);
             Assert.DoesNotContain("MA", neat.Received);
             Assert.Equal(new[] { "max range exceeded", "max range exceeded", "NEAT init failed (-1)" }, Ui.Messages);
         }

@@ -269,7 +269,11 @@ namespace Tests
                     Enter(pace);
                     Assert.True(await Got(dev.Pty, s));
                 }
-                Assert.Equal("one|xpqrsuvwxyz1", dev.Pty.Received);
+                C<CheckBox>(f, "chkAddLF").Checked = true;
+                pace.Text = "";
+                Enter(pace);
+                Assert.True(await Got(dev.Pty, "z1\n"));
+                Assert.Equal("one|xpqrsuvwxyz1\n", dev.Pty.Received);
             });
         }
 

@@ -497,12 +497,12 @@ namespace SelleLin
             if (StartX >= EndX)
                 StartX = EndX - 1;
 
-            // Only reports the problem; the method goes on even when start or end is negative.
             if(StartX<0 || EndX<0)
             {
                 p0.Status = "RegAuto: Not enough points in cal table for auto mode- >=5 points needed";
                 if (ErrMessage)
                     MessageBox.Show(p0.Status);
+                return p0;
             }
 
             SortX();
@@ -523,9 +523,7 @@ namespace SelleLin
 
             for (int i = StartX; i <= EndX; i++)
             {
-                // Passes true, so any failing window shows a message box whatever ErrMessage is
-                // set to.
-                p1 = Regression(i, i + 5, true, RegTol);
+                p1 = Regression(i, i + 5, ErrMessage, RegTol);
                 // && binds tighter than ||, so the two comparison modes are exclusive.
                 if (!PtCount && RegDist(p1)>RegDist(p0) || (PtCount && p1.FitPts() > p0.FitPts()))      //set to compare latest regression range to current winner
                 {
@@ -573,9 +571,8 @@ namespace SelleLin
 
             //If X is greater than all cal pnts then Extrapolate using upper 2 cal pnts.
 
-            if (X > this.maxpnt().X)
+            if (X > this.maxpnt().X && this.maxidx() > 0)
             {
-                // Needs at least two points; a single point gives index -1 here.
                 pnt2 = this.Line[this.maxidx() - 1];
                 pnt3 = this.Line[this.maxidx()];
             }

@@ -176,8 +176,7 @@
 #pragma warning restore
 
                 // Original back colours are saved per box so they can be restored after the yellow
-                // "Scanning..." state; boxes added to g_cmbBox during the await would index past
-                // this array.
+                // "Scanning..." state; a box added to g_cmbBox during the await keeps its colour.
                 Color[] cmbBcolor = new Color[g_cmbBox.Count];
                 int idx = 0;
 
@@ -195,17 +194,21 @@
 
                 // Enumeration runs off the UI thread; the combo boxes are only touched before and
                 // after the await, on the calling context.
-                await Task.Run(() =>
+                try
                 {
-                    FindComs_RS();
-                    if (FTDIflag)
-                        FindComs_FTDI();
-                    FindComs_VISA();
-                });
+                    await Task.Run(() =>
+                    {
+                        FindComs_RS();
+                        if (FTDIflag)
+                            FindComs_FTDI();
+                        FindComs_VISA();
+                    });
+                }
+                finally { inProg_FindComsAsync = false; }
 
                 for (int idx2 = 0; idx2 < g_cmbBox.Count; idx2++)
                 {
-                    g_cmbBox[idx2].BackColor = cmbBcolor[idx2];
+                    g_cmbBox[idx2].BackColor = cmbBcolor.X_Index(idx2, g_cmbBox[idx2].BackColor);
                     g_cmbBox[idx2].Text = "";
                     g_cmbBox[idx2].DropDownStyle = ComboBoxStyle.DropDownList;
                     g_cmbBox[idx2].Items.AddRange(g_coms.ToArray());
@@ -387,6 +390,7 @@
                     return;
 
                 Copy((clsComConnect)cmb.SelectedItem);
+                Cmb = cmb;
             }
 
             public clsComConnect(clsComConnect comcon)

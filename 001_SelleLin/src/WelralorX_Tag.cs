@@ -310,8 +310,9 @@ public static class X_tagCmb {
     public static void X_enabled(this System.Windows.Forms.ComboBox c, bool enabled) {
         var tag = X_getTagCmb(c);
         if (!enabled) {
-            // Makes a new cover each time. Calling this twice leaves the first cover in place,
-            // because enabling removes only the latest one.
+            // Makes a new cover each time; the one before is disposed, so a second call leaves
+            // only one cover for enabling to remove.
+            tag.TxtCover.Dispose();
             tag.TxtCover = new System.Windows.Forms.TextBox() { Multiline = true,
                 Size = new System.Drawing.Size(c.Width, c.Height), Location = new System.Drawing.Point(c.Location.X, c.Location.Y), Text = c.Text,
                 ReadOnly = true, BackColor = c.BackColor, BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle };
@@ -321,6 +322,7 @@ public static class X_tagCmb {
             return;
         }
         c.Parent?.Controls.Remove(tag.TxtCover);
+        tag.TxtCover.Dispose();
     }
     static void cmb_Click(object? sender, EventArgs e) {
         if (sender == null) return;

@@ -214,7 +214,7 @@ namespace SelleLin
       {
       var tag = c.X_getTagPrb(null);
       c.Value = val;
-      tag.lbl.Text = tag.Pre + c.Value.ToString() + tag.Suf;
+      if (tag.lbl != null) { tag.lbl.Text = tag.Pre + c.Value.ToString() + tag.Suf; }
       }
 
     /// <summary>
@@ -230,7 +230,7 @@ namespace SelleLin
       tag.lbl = lbl;
       tag.Pre = pre;
       tag.Suf = suf;
-      lbl.Text = pre + c.Value.ToString() + suf;
+      if (lbl != null) { lbl.Text = pre + c.Value.ToString() + suf; }
       return tag;
       }
 

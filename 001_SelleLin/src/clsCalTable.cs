@@ -331,11 +331,11 @@ namespace SelleLin
 			List<clsCalPnt> pnts = new List<clsCalPnt>();
 			for (int i = 0; i < Dt.Rows.Count; i++)
 			{
-				double dist = Convert.ToDouble(Dt.Rows[i]["Distance"]);
-				double sig = Convert.ToDouble(Dt.Rows[i]["Signal"]);
-				int snr = Convert.ToInt32(Dt.Rows[i]["SNR"]);
-				// Rows whose distance, signal and SNR are all zero count as blank grid rows and
-				// are dropped, so the saved table can end up with fewer points than the grid
+				double dist = Dt.Rows[i].IsNull("Distance") ? 0 : Convert.ToDouble(Dt.Rows[i]["Distance"]);
+				double sig = Dt.Rows[i].IsNull("Signal") ? 0 : Convert.ToDouble(Dt.Rows[i]["Signal"]);
+				int snr = Dt.Rows[i].IsNull("SNR") ? 0 : Convert.ToInt32(Dt.Rows[i]["SNR"]);
+				// An empty cell counts as zero. Rows whose distance, signal and SNR are all zero
+				// count as blank grid rows and are dropped, so the saved table can end up with fewer points than the grid
 				// shows.
 				if (dist != 0 || sig != 0 || snr != 0)
 				{

@@ -144,7 +144,7 @@ namespace SelleLin
         /// <summary>
         /// Single-instance UDP loop: returns false at once if the loop is not off. It runs until
         /// WifiLoopState is changed from run elsewhere, then tears down and returns true. The
-        /// SSID/IP check failing also returns false.
+        /// SSID/IP check failing, or a socket error, also returns false.
         /// </summary>
         public static async Task<bool> UdpQ_TxRx_loop(Action uiUpdate)
         {
@@ -186,7 +186,9 @@ namespace SelleLin
                     // ReceiveAsync has no timeout, so it is only reached while Available is above
                     // zero; otherwise the loop would block and the stop request, TX and keepalives
                     // would stall.
-                    var rx = await udp.ReceiveAsync();  // no timeout  so must check avail is > 0 first
+                    UdpReceiveResult rx;
+                    try { rx = await udp.ReceiveAsync(); }  // no timeout  so must check avail is > 0 first
+                    catch (SocketException e) { return await fail(e); }
                     Packet P = new Packet("", null, -1)
                     {
                         IP = rx.RemoteEndPoint.Address,
@@ -234,7 +236,8 @@ namespace SelleLin
                         if (P.Port <= 0) P.Port = TxPort;
                         IPEndPoint ep = new IPEndPoint(P.IP, P.Port);
                         byte[] b = Encoding.ASCII.GetBytes(P.Str);
-                        await udp.SendAsync(b, b.Length, ep);
+                        try { await udp.SendAsync(b, b.Length, ep); }
+                        catch (SocketException e) { return await fail(e); }
                     }
                     else
                     {
@@ -270,6 +273,14 @@ namespace SelleLin
                     udp.Dispose();
                 }
                 return rtn;
+            }
+
+            // A socket error ends the loop as a stop would, so the socket is freed and a new start
+            // is not refused.
+            async Task<bool> fail(SocketException e)
+            {
+                WifiLoopState = Util.E_loopState.off;
+                return await teardown(e.Message);
             }
         }
       
@@ -536,7 +547,7 @@ namespace SelleLin
 
                 default:
                     MessageBox.Show("writeBA not supported for this com type");
-                    break;
+                    return 1;
             }
 
             return 0;
@@ -587,8 +598,7 @@ namespace SelleLin
             }
             else
             {
-                // Waits 2000 ms regardless of timeOut.
-                return await qSerRXcli.X_dqTimed(2000);
+                return await qSerRXcli.X_dqTimed(timeOut);
             }
         }
         public async Task<string> ReadLnDirect(int timeOut = 1500)
@@ -654,6 +664,8 @@ namespace SelleLin
         }
         public async Task<bool> Open(clsComConnect connect)
         {
+            // The old port is closed under its own type before the new connection replaces it.
+            await Close();
             Connect.Copy(connect);
             return await Open();
         }
@@ -664,6 +676,7 @@ namespace SelleLin
         }
         public async Task<bool> Open(ComboBox cmb)
         {
+            await Close();
             Connect = new clsComConnect(cmb);
             return await Open();
         }

@@ -2,6 +2,7 @@ using static SelleLin.clsUOM;
 using System.Reflection;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Windows.Forms;
 
@@ -47,8 +48,6 @@ namespace SelleLin
             foreach ((string, clsConfigVal) cp in ConfigProps)
             {
                 clsConfigVal cv = cp.Item2;
-                // Synched() on string, bool and UOM values clears ForceSet as a side effect, so
-                // this check can consume a forced write before strBldSetCmd sees it.
                 if ((cv.Avail) && (cv.Factory == factory) && (cv.Synched() == false))
                 {
                     return true;
@@ -228,7 +227,7 @@ namespace SelleLin
         public clsConfigValstr RCDcode { get; set; } = new clsConfigValstr("",0,9, true);
         public clsConfigValint sleepCycle { get; set; } = new clsConfigValint(true);
         public clsConfigValdbl batVcal { get; set; } = new clsConfigValdbl(true);
-        public clsConfigValbool RCflag { get; set; } = new clsConfigValbool(true);
+        public clsConfigValbool RCflag { get; set; } = new clsConfigValbool(false, true);
         public clsConfigValint opticPwr { get; set; } = new clsConfigValint(false);
         public clsConfigValint uiCode { get; set; } = new clsConfigValint(false);
         //Telnet
@@ -302,8 +301,8 @@ namespace SelleLin
         }
         public override bool Synched()
         {
-            // Unlike the string, bool and UOM kinds, this leaves ForceSet set; it stays unsynched
-            // until ForceSet is cleared elsewhere.
+            // As with every kind, ForceSet is left set; it stays unsynched until ForceSet is
+            // cleared elsewhere.
             return ((Val == ValW) && (ForceSet == false));
         }
         //
@@ -359,17 +358,16 @@ namespace SelleLin
         }
         public override string getValstr(bool Wr = false)
         {
-            // Scientific format with six decimals, e.g. 9.600000E-005, using the current culture.
-            if (Wr) return ValW.ToString("E6");
-            else return Val.ToString("E6");
+            // Scientific format with six decimals, e.g. 9.600000E-005, with a dot whatever the culture.
+            if (Wr) return ValW.ToString("E6", CultureInfo.InvariantCulture);
+            else return Val.ToString("E6", CultureInfo.InvariantCulture);
         }
         public override bool setValstr(string str, bool Wr = false)
         {
             //eg 255686E-06
             double newVal;
-            // Parsed with the current culture, so the decimal separator depends on system
-            // settings.
-            bool ok = double.TryParse(str, out newVal);
+            // The device sends a dot as decimal separator whatever the system settings.
+            bool ok = double.TryParse(str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out newVal);
             if (!ok)
             {
                 if (Wr) ValW = ValDef;
@@ -439,11 +437,10 @@ namespace SelleLin
         }
         public override bool Synched()
         {
-            // Reports unsynched once per ForceSet and then clears it, so the next call compares
-            // values only.
+            // Reports unsynched while ForceSet is set; it is cleared elsewhere, so a pending check
+            // does not use it up before the set command is built.
             if (ForceSet)
             {
-                ForceSet = false;
                 return false;
             }
             return (Val == ValW);
@@ -491,8 +488,7 @@ namespace SelleLin
         private bool val; //The read val
         private bool valW; //Last wrote val
         /// <summary>
-        /// The first argument is the default, not read only; RCflag passes true as a default and so
-        /// is writable.
+        /// The first argument is the default, the second read only.
         /// </summary>
         public clsConfigValbool(bool valdef = false, bool ro = false, bool f = false) : base(ro, f)
         {
@@ -517,7 +513,6 @@ namespace SelleLin
         {
             if (ForceSet)
             {
-                ForceSet = false;
                 return false;
             }
             return (Val == ValW);
@@ -573,7 +568,6 @@ namespace SelleLin
         {
             if (ForceSet)
             {
-                ForceSet = false;
                 return false;
             }
             return (Val == ValW);

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 
@@ -112,7 +113,7 @@ namespace SelleLin
       string str = await Com.ReadLn(1500);
 
       rVal = 0.0;
-      double.TryParse(str.Trim(), out rVal);
+      double.TryParse(str.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out rVal);
       if (double.IsNaN(rVal)) { rVal = 0.0; }
       // Readings outside +/-100 V or unparsable text become 0.0.
       if (rVal > 100.0 || rVal < -100.0) { rVal = 0.0; }
@@ -155,14 +156,14 @@ namespace SelleLin
       string str = (await Com.ReadLnDirect(1500)).Trim();
 
       double rVal = 0.0;
-      double.TryParse(str, out rVal);
+      if (!double.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out rVal)) { rVal = double.NaN; }
+
+      if (double.IsNaN(rVal) || rVal > 100.0 || rVal < -100.0)
+        { MessageBox.Show("DMM error"); }
 
       if (double.IsNaN(rVal)) { rVal = 0.0; }
       if (rVal > 100.0 || rVal < -100.0) { rVal = 0.0; }
       LastChannel = ch;
-
-      if (rVal == double.NaN || rVal > 100.0 || rVal < -100.0)
-        { MessageBox.Show("DMM error"); }
 
       return rVal;
       }

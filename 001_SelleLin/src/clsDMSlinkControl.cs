@@ -139,9 +139,8 @@ namespace SelleLin
                 var uom = dms.C.uom.Val;
 
                 temp?.X_TextFast(T.temp.X_toStr(5));
-                // Capped at the bar's Maximum because ProgressBar.Value throws outside
-                // Minimum..Maximum; a negative temperature would still throw.
-                if (tempPrb != null) tempPrb.Value = Math.Min(tempPrb.Maximum, (int)T.temp);
+                // Kept within Minimum..Maximum because ProgressBar.Value throws outside them.
+                if (tempPrb != null) tempPrb.Value = Math.Max(tempPrb.Minimum, Math.Min(tempPrb.Maximum, (int)T.temp));
 
                 vLedI?.X_TextFast(T.vLedI.ToString());
                 // Scales the raw vLedI count to volts over a 3.3 V, 4095-count range, e.g. 2048

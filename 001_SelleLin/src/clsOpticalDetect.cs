@@ -103,8 +103,9 @@ namespace SelleLin
             for (int i = 0; i < lstOTpnt.Count; i++)
             {
                 clsOTpnt pnt = lstOTpnt[i];
-                // Ratio of AdjV to RanV, scaled so that the last sample maps to 5 V.
-                pnt.RcV = 5.0 / voltgain * (pnt.AdjV / pnt.RanV);
+                // Ratio of AdjV to RanV, scaled so that the last sample maps to 5 V; a dark sample
+                // (RanV 0) has no ratio and gets 0.
+                pnt.RcV = pnt.RanV == 0 ? 0 : 5.0 / voltgain * (pnt.AdjV / pnt.RanV);
             }
 
 
@@ -163,7 +164,7 @@ namespace SelleLin
                 // Despite the variable name, this tracks the largest Adj/Ran ratio.
                 double voltgain = pnt.AdjV / pnt.RanV;
 
-                if (voltgain > valleyVoltage)
+                if (pnt.RanV != 0 && voltgain > valleyVoltage)
                 {
                     valleyVoltage = voltgain;
                 }
@@ -172,7 +173,7 @@ namespace SelleLin
             for (int i = 0; i < lstOTpnt.Count; i++)
             {
                 clsOTpnt pnt = lstOTpnt[i];
-                pnt.RcV = peakVoltage/valleyVoltage * (pnt.AdjV / pnt.RanV);
+                pnt.RcV = pnt.RanV == 0 ? 0 : peakVoltage/valleyVoltage * (pnt.AdjV / pnt.RanV);
             }
 
 

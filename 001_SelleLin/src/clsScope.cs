@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO.Ports;
 using System.Text;
 using System.Windows.Forms.DataVisualization.Charting;
@@ -180,16 +181,14 @@ public class clsScope
             if(ret == "AC") rtn = E_coupling.AC;
             if(ret == "GND") rtn = E_coupling.GND;
         }
-        // Only index 0 of the cache is written whatever channel was queried, so the channel-2
-        // entry is never updated here.
-        Coupling[0] = rtn;
+        Coupling[ch == E_CH.CH2 ? 1 : 0] = rtn;
         return rtn;
     }
     public async Task<E_coupling> Coupling_set(E_CH ch,E_coupling coup)
     {
         // The set is skipped when the cached value already matches, so the cache must reflect the
         // instrument; a stale cache leaves the scope unchanged.
-        if (Coupling[0] == coup) return coup;
+        if (Coupling[ch == E_CH.CH2 ? 1 : 0] == coup) return coup;
         change_flag = true;
         string cmd = ":" + chTostr(ch) + ":COUP " + coup.ToString();
         Com.Write(cmd);
@@ -233,21 +232,21 @@ public class clsScope
         var ret = (await Com.ReadLn(1500)).Trim();
 
         double dret = 0;
-        if (!double.TryParse(ret, out dret))
+        if (!double.TryParse(ret, NumberStyles.Float, CultureInfo.InvariantCulture, out dret))
             dret = 0;
 
         // An unparseable reply is stored as 0, which then fails the approximate compare in the set
         // method and shows an error.
-        Vdiv[0] = dret;
+        Vdiv[ch == E_CH.CH2 ? 1 : 0] = dret;
 
         return dret;
     }
     public async Task<double> Vdiv_set(E_CH ch, double vdiv)
     {
-        if (Vdiv[0] == vdiv) return vdiv;
+        if (Vdiv[ch == E_CH.CH2 ? 1 : 0] == vdiv) return vdiv;
         change_flag = true;
         // Three decimals are sent, so a scale below 0.0005 V/div is sent as 0.000.
-        string cmd = ":" + chTostr(ch) + ":SCAL " + vdiv.ToString("#0.000");
+        string cmd = ":" + chTostr(ch) + ":SCAL " + vdiv.ToString("#0.000", CultureInfo.InvariantCulture);
         Com.Write(cmd);
         await Task.Delay(100);
         var ret = await Vdiv_get(ch);
@@ -262,18 +261,18 @@ public class clsScope
         var ret = (await Com.ReadLn(1500)).Trim();
 
         double dret = 0;
-        if (!double.TryParse(ret, out dret))
+        if (!double.TryParse(ret, NumberStyles.Float, CultureInfo.InvariantCulture, out dret))
             dret = 0;
 
-        Offset[0] = dret;
+        Offset[ch == E_CH.CH2 ? 1 : 0] = dret;
 
         return dret;
     }
     public async Task<double> Offset_set(E_CH ch, double offset)
     {
-        if (Offset[0] == offset) return offset;
+        if (Offset[ch == E_CH.CH2 ? 1 : 0] == offset) return offset;
         change_flag = true;
-        string cmd = ":" + chTostr(ch) + ":OFFS " + offset.ToString("#0.000");
+        string cmd = ":" + chTostr(ch) + ":OFFS " + offset.ToString("#0.000", CultureInfo.InvariantCulture);
         Com.Write(cmd);
         await Task.Delay(100);
         var ret = await Offset_get(ch);
@@ -289,7 +288,7 @@ public class clsScope
         Com.Write(cmd);
         var ret = (await Com.ReadLn(1500)).Trim();
         double dret = 0;
-        if (!double.TryParse(ret, out dret))
+        if (!double.TryParse(ret, NumberStyles.Float, CultureInfo.InvariantCulture, out dret))
             dret = 0;
         TrigLvl = dret;
         return dret;
@@ -298,7 +297,7 @@ public class clsScope
     {
         if(TrigLvl == triglvl) return triglvl;
         change_flag = true;
-        string cmd = ":TRIG:EDGE:LEV " + triglvl.ToString("#0.000");
+        string cmd = ":TRIG:EDGE:LEV " + triglvl.ToString("#0.000", CultureInfo.InvariantCulture);
         Com.Write(cmd);
         await Task.Delay(100);
         var ret = await TrigLevel_get();
@@ -314,7 +313,7 @@ public class clsScope
         Com.Write(cmd);
         var ret = (await Com.ReadLn(1500)).Trim();
         double dret = 0;
-        if (!double.TryParse(ret, out dret)) dret = 0;
+        if (!double.TryParse(ret, NumberStyles.Float, CultureInfo.InvariantCulture, out dret)) dret = 0;
         Sdiv = dret;
         return dret;
     }
@@ -323,7 +322,7 @@ public class clsScope
         if(Sdiv == sdiv) return sdiv;
         change_flag = true;
         // Nine decimals keep nanosecond timebases; a 2e-9 s/div setting is sent as 0.000000002.
-        string cmd = ":TIM:SCAL " + sdiv.ToString("0.000000000");
+        string cmd = ":TIM:SCAL " + sdiv.ToString("0.000000000", CultureInfo.InvariantCulture);
         Com.Write(cmd);
         await Task.Delay(100);
         var ret = await Sdiv_get();

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Windows.Forms.DataVisualization.Charting;
 using static SelleLin.clsScope;
 namespace SelleLin;
@@ -72,8 +73,9 @@ public class clsSigGen
         // Commas become tabs so the reply splits into alternating name and value tokens, and the
         // value follows its name.
         List<string> lS =Util.lineSplit( ret.Replace(",", "\t").Trim());
-        // If the name is missing IndexOf gives -1 and the token at index 0 is read instead.
+        // A reply without the name or its value gives NaN and leaves Freq as it was.
         int ioffs = lS.IndexOf("FRQ");
+        if (ioffs < 0 || ioffs + 1 >= lS.Count) return double.NaN;
         string s = lS[ioffs + 1];
         // Two characters of unit are cut off the end, so "1000HZ" becomes "1000"; the bounds
         // passed below limit the result.
@@ -103,6 +105,7 @@ public class clsSigGen
         var ret = (await Com.ReadLn(1500)).Trim();
         List<string> lS = Util.lineSplit(ret.Replace(",", "\t").Trim());
         int ioffs = lS.IndexOf("AMP");
+        if (ioffs < 0 || ioffs + 1 >= lS.Count) return double.NaN;
         string s = lS[ioffs + 1];
         // One unit character is cut, so "2.5V" becomes "2.5".
         s = s.Substring(0, s.Length - 1);
@@ -112,7 +115,7 @@ public class clsSigGen
     }
     public async Task<double> Vpp_set(double vpp)
     {
-        string cmd = "C1:BSWV AMP," + vpp.ToString("#0.00");
+        string cmd = "C1:BSWV AMP," + vpp.ToString("#0.00", CultureInfo.InvariantCulture);
         Com.Write(cmd);
         await Task.Delay(100);
         var ret = await Vpp_get();
@@ -130,6 +133,7 @@ public class clsSigGen
         var ret = (await Com.ReadLn(1500)).Trim();
         List<string> lS = Util.lineSplit(ret.Replace(",", "\t").Trim());
         int ioffs = lS.IndexOf("OFST");
+        if (ioffs < 0 || ioffs + 1 >= lS.Count) return double.NaN;
         string s = lS[ioffs + 1];
         s = s.Substring(0, s.Length - 1);
         var rd = X_util.X_toDbl(s, "", 0, -10, 10);
@@ -138,7 +142,7 @@ public class clsSigGen
     }
     public async Task<double> Offset_set(double offset)
     {
-        string cmd = "C1:BSWV OFST," + offset.ToString("#0.000");
+        string cmd = "C1:BSWV OFST," + offset.ToString("#0.000", CultureInfo.InvariantCulture);
         Com.Write(cmd);
         await Task.Delay(100);
         var ret = await Offset_get();

@@ -64,20 +64,18 @@ public class clsStage
         // whenever MaxDist is positive.
         if (Warn) dr = MessageBox.Show("Stage will now move to home position.\r\nLoosen sensor tip to prevent damage.", "", MessageBoxButtons.OKCancel);
         if (dr == DialogResult.Cancel) return false;
-        // The outcome of HomeX is not checked here, so Home returns true even if homing reported a
-        // failure.
-        await HomeX();
+        if (!await HomeX()) return false;
         if (MaxDist > 0)
         {
             dr = MessageBox.Show("Move to Max Distance?", "", MessageBoxButtons.YesNoCancel);
             if (dr == DialogResult.Cancel) return false;
             if (dr == DialogResult.Yes)
             {
-                await GotoDist(MaxDist, false);
+                if (await GotoDist(MaxDist, false) != 0) return false;
                 var tDbl = await ReadMils();
                 dr = MessageBox.Show("Stage will now move to home position.\r\nLoosen sensor tip to prevent damage.\r\nStage distance = " + tDbl.ToString("###,##0.000"), "", MessageBoxButtons.OKCancel);
                 if (dr == DialogResult.Cancel) return false;
-                await HomeX();
+                if (!await HomeX()) return false;
             }
         }
         return true;
@@ -107,9 +105,9 @@ public class clsStage
                 if (RS.rtn == false)
                 { 
                     MessageBox.Show("stage did not respond (H1)");
+                    return false;
                 }
-                // The position is reset to 0 even when no reply arrived, so later wait times are
-                // computed from home.
+                // The position is reset to 0 once homed, so later wait times are computed from home.
                 AirX_mI = 0;
                 goto default;
 
@@ -169,8 +167,7 @@ public class clsStage
         if (noContact) distUOM = clsUOM.MinNoContact(distUOM);
         var mI = distUOM.ToDbl(clsUOM.E_UOM.mI);
         // The distance is taken from the current position, not from zero, so the timeout covers
-        // only the travel. A NaN position makes this NaN, and the int cast of NaN then gives an
-        // undefined wait.
+        // only the travel. An AIR position still unknown (NaN) counts as the full 3000 mil range.
         var rng_mI = Math.Abs(await ReadMils() - mI);
 
         switch (StageType)
@@ -187,6 +184,7 @@ public class clsStage
                 // Return codes are 0 on success and non-zero per failure point. Callers tell the
                 // failures apart by the value only.
                 if (mI > 3000) return hn("max range exceeded", 1);
+                if (double.IsNaN(rng_mI)) rng_mI = 3000;
                 var Waitms = (int)rng_mI * 15 + 2000;           // 15ms per mils + 2s for resampling.
                 // AIR targets are sent as mils times -1270 counts, so 100 mils becomes "MA -127000
                 // 3 1". HomeX sends the same command with 0.

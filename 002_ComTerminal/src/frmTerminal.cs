@@ -61,7 +61,7 @@ namespace ComTerminal
 				if (tb.Name.EndsWith("_pace") && chkPace.Checked)
 				{
 					int cnt = 0;
-					while (true)
+					while (cnt < txt.Length)
 					{
 						com.Write(txt.Substring(cnt++, 1));
 						if (cnt >= txt.Length)

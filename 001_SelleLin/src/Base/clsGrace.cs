@@ -76,10 +76,9 @@ namespace Base
           }
         }
       }
-      // Any other version ends setup with code 0 and no error code, and every checkbox after this
-      // stays unticked.
+      // Any other version ends setup with code 1, and every checkbox after this stays unticked.
       if (!(await com.SendExpect("/1v", "version:2.615", 2000)).Item1)
-        return await ht("downgrade to firmware 2.615");
+        return await ht("downgrade to firmware 2.615", 1);
       chkFW2_615.Checked = true;
       // Timestamps and binary output must be off, or replies won't match the expected text; each
       // gets a second try, and failure aborts.
