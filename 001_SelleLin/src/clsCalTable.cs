@@ -335,8 +335,8 @@ namespace SelleLin
 				double sig = Dt.Rows[i].IsNull("Signal") ? 0 : Convert.ToDouble(Dt.Rows[i]["Signal"]);
 				int snr = Dt.Rows[i].IsNull("SNR") ? 0 : Convert.ToInt32(Dt.Rows[i]["SNR"]);
 				// An empty cell counts as zero. Rows whose distance, signal and SNR are all zero
-				// count as blank grid rows and are dropped, so the saved table can end up with fewer points than the grid
-				// shows.
+				// count as blank grid rows and are dropped, so the saved table can end up with
+				// fewer points than the grid shows.
 				if (dist != 0 || sig != 0 || snr != 0)
 				{
 					clsCalPnt pnt = default;
