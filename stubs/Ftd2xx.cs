@@ -1,5 +1,5 @@
 // Stand-in for FTD2XX_NET, the managed wrapper of FTDI's D2XX USB driver, written from the
-// calls in ComUtil.FindComs_FTDI (Util.cs) and clsCom (clsCom.cs).
+// calls in ComUtil.FindComs_FTDI (ComUtil.cs) and clsCom (clsCom.cs).
 // Environment: FTDI_DEVICES = "description=device path;..." e.g.
 //   FTDI_DEVICES="muDMS 7=/dev/ttyUSB1;UCM 2=/dev/ttyUSB2"
 // Each listed device is opened as a System.IO.Ports.SerialPort on its path. With the variable

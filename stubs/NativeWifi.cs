@@ -1,5 +1,5 @@
 // Stand-in for ManagedNativeWifi, the wrapper of the Windows WLAN API, written from the calls in
-// ComUtil.clsWifi (Util.cs).
+// ComUtil.clsWifi (ComUtil.cs).
 // Environment: WIFI_NETWORKS = "SSID,BSSID,RSSI,channel[,connected];..." is what the radio sees, e.g.
 //   WIFI_NETWORKS="wDMS-12,02:00:00:00:00:01,-48,6,connected;Office,02:00:00:00:00:02,-71,36"
 // Entries marked "connected" are the joined networks. With the variable unset or empty the radio

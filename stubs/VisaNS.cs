@@ -1,5 +1,5 @@
 // Stand-in for NationalInstruments.VisaNS (NI-VISA), written from the calls in ComUtil.FindComs_VISA
-// (Util.cs), clsCom.cs and clsScope.cs.
+// (ComUtil.cs), clsCom.cs and clsScope.cs.
 // Environment: VISA_RESOURCES = "resource name=device path;..." e.g.
 //   VISA_RESOURCES="USB0::0xF4EC::0x1008::SDS8XA::INSTR=/dev/ttyUSB3"
 // A session is a System.IO.Ports.SerialPort on the device path. Messages are lines: Write ends the

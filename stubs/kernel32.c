@@ -1,5 +1,5 @@
 /*
- * Stand-in for LoadLibrary/FreeLibrary of kernel32.dll, which ComUtil.FindComsAsync (Util.cs) calls
+ * Stand-in for LoadLibrary/FreeLibrary of kernel32.dll, which ComUtil.FindComsAsync (ComUtil.cs) calls
  * through DllImport. Mono maps kernel32.dll to this libkernel32.so (see SelleLin.dll.config).
  * LoadLibrary is dlopen(name, RTLD_NOW) (NULL when the library cannot be loaded);
  * FreeLibrary dlcloses a non-null handle and returns nonzero on success.

@@ -1,460 +1,341 @@
-    using System;
-    using System.Buffers.Binary;
-    using System.Collections.Generic;
-    using System.Drawing;
-    using System.IO.Ports;
-    using System.Linq;
-    using System.Net;
-    using System.Net.NetworkInformation;
-    using System.Net.Sockets;
-    using System.Runtime.InteropServices;
-    using System.Threading.Tasks;
-    using System.Windows.Forms;
-    using FTD2XX_NET;
-    using ManagedNativeWifi;
-    using NationalInstruments.VisaNS;
-    using static SelleLin.ComUtil;
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using static SelleLin.clsUOM;
 
-    namespace SelleLin
+namespace SelleLin
+{
+    /// <summary>
+    /// Shared helpers: parsing, device replies, numbers, cal distance tables and controls.
+    /// </summary>
+    public static class Util
     {
+        public enum E_loopState { off, start, run }
+        public enum ROUNDING { close, exact }
+        public static class Colors
+        {
+            public static readonly Color Black = Color.Black;
+            public static readonly Color Green = Color.LightGreen;
+            public static readonly Color Red = Color.Red;
+            public static readonly Color Yellow = Color.Yellow;
+        }
+        public const double rad2deg = 180.0 / Math.PI;
+
+        #region "Parsing"
         /// <summary>
-        /// Static registry of found connections and the combo boxes that display them; all state is
-        /// shared process-wide.
+        /// False with def when the text does not parse; false with the value held to min..max when
+        /// it is out of range.
         /// </summary>
-        public static class ComUtil
+        public static bool strToDbl(out double val, string str, double def, double min, double max)
         {
-            public static bool FTDIflag = false;
-
-            #region "Combo RS232 List"
-
-
-            public static bool AddCmbBox(ComboBox cmb)
+            if (!double.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out val))
             {
-                if (cmb == null) return false;
-                
-                var exists = g_cmbBox.Exists(val => val == cmb);
-                if (exists == false)
-                    g_cmbBox.Add(cmb);
-
-                return true;
+                val = def;
+                return false;
             }
-
-            public static List<clsComConnect> g_coms { get; set; } = new List<clsComConnect>();
-            public static List<ComboBox> g_cmbBox { get; set; } = new List<ComboBox>();
-            public static int[] BPSlistDefault = new int[] { 9600, 19200, 38400, 57600, 62500, 115200, 125000, 200_000, 250_000, 1000_000 };
-
-            public static void FindComs_RS()
+            if (val < min || val > max)
             {
-                // Each FindComs_* method drops only its own type's entries, so one can rerun
-                // without losing the others.
-                g_coms = g_coms.FindAll((c) => c.comType != eComTypes.RS232);
-
-                string[] portnames = SerialPort.GetPortNames();
-                foreach (string sname in portnames)
-                {
-                    clsComConnect comcon = new();
-                    comcon.Name = "COM: " + sname;
-                    comcon.ShortName = sname;
-                    comcon.ConnectString = sname;
-                    comcon.comType = eComTypes.RS232;
-
-                    g_coms.Add(comcon);
-                }
+                val = Coerce(val, min, max);
+                return false;
             }
-            public static void FindComs_FTDI()
-            {
-                g_coms = g_coms.FindAll((c) => c.comType != eComTypes.FTDI);
-
-                FTDI ftdi = new();
-                uint n = 0;
-
-                ftdi.GetNumberOfDevices(ref n);
-                FTDI.FT_DEVICE_INFO_NODE[] fuinfo = new FTDI.FT_DEVICE_INFO_NODE[n];
-                ftdi.GetDeviceList(fuinfo);
-                foreach (FTDI.FT_DEVICE_INFO_NODE node in fuinfo)
-                {
-                    // Only devices whose description begins with one of these prefixes are listed;
-                    // the description is also the connect string.
-                    if (node.Description.TrimStart().StartsWith("muDMS") || node.Description.TrimStart().StartsWith("mu2DMS") || node.Description.TrimStart().StartsWith("bDMS") || node.Description.TrimStart().StartsWith("microDMS") || node.Description.TrimStart().StartsWith("wDMS") || node.Description.TrimStart().StartsWith("Welralor") || node.Description.TrimStart().StartsWith("UCM") || node.Description.TrimStart().StartsWith("wDMS"))
-                    {
-                        clsComConnect comcon = new();
-                        comcon.Name = "USB: " + node.Description;
-                        comcon.ShortName = node.Description;
-                        comcon.ConnectString = node.Description;
-                        comcon.comType = eComTypes.FTDI;
-
-                        g_coms.Add(comcon);
-                    }
-                }
-            }
-            public static void FindComs_VISA()
-            {
-                g_coms = g_coms.FindAll((c) => c.comType != eComTypes.VISA);
-
-                try
-                {
-                    ResourceManager visaRM = ResourceManager.GetLocalManager();
-
-                    // Only USB VISA resources are listed.
-                    string[] visaResourceNames = visaRM.FindResources("USB?*");
-
-                    foreach (string visaResourceName in visaResourceNames)
-                    {
-                        clsComConnect comcon = new();
-                        comcon.Name = "VISA: " + visaResourceName;
-                        comcon.ShortName = visaResourceName;
-                        comcon.ConnectString = visaResourceName;
-                        comcon.comType = eComTypes.VISA;
-
-                        g_coms.Add(comcon);
-                    }
-                }
-                catch { }
-            }
-
-            public static clsComConnect? cmbRead(ComboBox cmb)
-            {
-                if (cmb.SelectedIndex < 0)
-                {
-
-                    MessageBox.Show("select com port");
-
-                    return null;
-                }
-
-                return cmb.SelectedItem as clsComConnect;
-            }
-
-            public static void cmbLoadBPSlist(ComboBox cmb, int[]? bpsList = null)
-            {
-                // Read the current rate before clearing, so the same rate stays selected if it is
-                // in the new list; otherwise IndexOf gives -1 and nothing is selected.
-                int bps = cmbGetBPS(cmb);
-                cmb.Items.Clear();
-                if (bpsList == null)
-                {
-                    foreach (int val in BPSlistDefault)
-                        cmb.Items.Add(val);
-                    cmb.SelectedIndex = Array.IndexOf(BPSlistDefault, bps);
-                    return;
-                }
-
-                foreach (int val in bpsList)
-                    cmb.Items.Add(val);
-                cmb.SelectedIndex = Array.IndexOf(bpsList, bps);
-            }
-
-            public static int cmbGetBPS(ComboBox cmb)
-            {
-                if (cmb.SelectedIndex < 0 || cmb.SelectedItem == null)
-                {
-                    // 19200 is the fallback when nothing is selected, matching the
-                    // clsComConnect.BPS default.
-                    return 19200;
-                }
-
-                // Items are boxed ints added by cmbLoadBPSlist; any other item type throws here.
-                return (int)cmb.SelectedItem;
-            }
-
-            #endregion
-            #region "Util"
-
-            public static async Task FindComsAsync(bool CanLeaveUnselected = false)
-            {
-                // Re-entry guard: a second call while a scan is running returns at once without
-                // waiting, so the caller's CanLeaveUnselected is ignored for that call.
-                if (inProg_FindComsAsync) return;
-                inProg_FindComsAsync = true;
-
-#pragma warning disable
-                // Probes whether the FTDI native DLL can be loaded before any FTD2XX_NET call, so
-                // FTDI enumeration is skipped on machines without the driver.
-                IntPtr pdll = LoadLibrary("FTD2XX.DLL");
-                if (pdll == IntPtr.Zero) FTDIflag = false; else FTDIflag = true;
-                FreeLibrary(pdll);
-#pragma warning restore
-
-                // Original back colours are saved per box so they can be restored after the yellow
-                // "Scanning..." state; a box added to g_cmbBox during the await keeps its colour.
-                Color[] cmbBcolor = new Color[g_cmbBox.Count];
-                int idx = 0;
-
-                for (idx = 0; idx < g_cmbBox.Count; idx++)
-                {
-                    g_cmbBox[idx].Items.Clear();
-                    // DropDown style is needed for Text to show "Scanning..."; the style is set
-                    // back to DropDownList afterwards so users can only pick found ports.
-                    g_cmbBox[idx].DropDownStyle = ComboBoxStyle.DropDown;
-                    g_cmbBox[idx].Text = "Scanning...";
-                    cmbBcolor[idx] = g_cmbBox[idx].BackColor;
-                    g_cmbBox[idx].BackColor = Color.Yellow;
-                }
-                g_coms.Clear();
-
-                // Enumeration runs off the UI thread; the combo boxes are only touched before and
-                // after the await, on the calling context.
-                try
-                {
-                    await Task.Run(() =>
-                    {
-                        FindComs_RS();
-                        if (FTDIflag)
-                            FindComs_FTDI();
-                        FindComs_VISA();
-                    });
-                }
-                finally { inProg_FindComsAsync = false; }
-
-                for (int idx2 = 0; idx2 < g_cmbBox.Count; idx2++)
-                {
-                    g_cmbBox[idx2].BackColor = cmbBcolor.X_Index(idx2, g_cmbBox[idx2].BackColor);
-                    g_cmbBox[idx2].Text = "";
-                    g_cmbBox[idx2].DropDownStyle = ComboBoxStyle.DropDownList;
-                    g_cmbBox[idx2].Items.AddRange(g_coms.ToArray());
-                    if (CanLeaveUnselected == false && g_cmbBox[idx2].Items.Count > 0)
-                        g_cmbBox[idx2].SelectedIndex = 0;
-                }
-                inProg_FindComsAsync = false;
-            }
-            private static bool inProg_FindComsAsync { get; set; } = false;
-
-            public class clsWifi
-            {
-                public string strSSID { get; set; } = "";
-                public string strBSSID { get; set; } = "";
-                public Guid? netGuid { get; set; }
-
-                public IPAddress ipAddr { get; set; } = IPAddress.None;
-                public IPAddress ipMask { get; set; } = IPAddress.None;
-                public IPAddress ipBC { get; set; } = IPAddress.None;
-
-
-                public List<(string SSID, string BSSID, int RSSI)> lstSSID { get; set; } = new();
-
-                /// <summary>
-                /// SSID,strBSSID,ipAddr,ipMask
-                /// </summary>
-                /// <param name="lowFreqOnly"></param>
-                /// <returns></returns>
-                static public clsWifi Load(bool lowFreqOnly = false)
-                {
-                    clsWifi rtn = new();
-
-                    // A connected SSID starting with "wDMS" is preferred; otherwise the first
-                    // connected SSID is kept.
-                    foreach (var netid in NativeWifi.EnumerateConnectedNetworkSsids())
-                    {
-                        if (netid.ToString().StartsWith("wDMS"))
-                            rtn.strSSID = netid.ToString();
-                        if (rtn.strSSID == "")
-                            rtn.strSSID = netid.ToString();
-                    }
-
-                    IEnumerable<BssNetworkPack> aps = NativeWifi.EnumerateBssNetworks();
-                    rtn.lstSSID.Clear();
-                    foreach (var ap in aps)
-                    {
-                        if (!string.IsNullOrEmpty(ap.Ssid.ToString()))
-                        {
-                            if (lowFreqOnly)
-                            {
-                                // Channels 1 to 14 are the 2.4 GHz band.
-                                if (ap.Channel > 0 && ap.Channel < 15)
-                                    rtn.lstSSID.Add((ap.Ssid.ToString(), ap.Bssid.ToString(), ap.Rssi));
-                            }
-                            else
-                            {
-                                rtn.lstSSID.Add((ap.Ssid.ToString(), ap.Bssid.ToString(), ap.Rssi));
-                            }
-
-                            // The BSSID and interface of the connected network come from the last
-                            // matching access point, whether or not it passed the band filter.
-                            if (ap.Ssid.ToString() == rtn.strSSID)
-                            {
-                                rtn.strBSSID = ap.Bssid.ToString();
-                                rtn.netGuid = ap.Interface.Id;
-                            }
-                        }
-                    }
-
-                    return Exit();
-
-                    clsWifi Exit()
-                    {
-                        var netif = NetworkInterface.GetAllNetworkInterfaces();
-                        foreach (var ni in from n in netif
-                                           where n.NetworkInterfaceType == NetworkInterfaceType.Wireless80211
-                                           where n.OperationalStatus == OperationalStatus.Up
-                                           select n)
-                        {
-                            // NetworkInterface.Id is a braced GUID string, while Guid.ToString
-                            // gives it unbraced, so braces are stripped and both sides are
-                            // upper-cased before comparing. A null netGuid becomes "NULL", which
-                            // never equals an interface id.
-                            string com1 = ni.Id.ToUpper().Trim('{', '}');
-                            string com2 = (rtn.netGuid == null) ? "NULL" : rtn.netGuid.ToString().ToUpper();
-                            if (com1 == com2)
-                            {
-                                // If the interface has several IPv4 addresses, the last one wins.
-                                foreach (UnicastIPAddressInformation ip in ni.GetIPProperties().UnicastAddresses)
-                                {
-                                    if (ip.Address.AddressFamily == AddressFamily.InterNetwork)
-                                    {
-                                        rtn.ipAddr = ip.Address;
-                                        rtn.ipMask = ip.IPv4Mask;
-                                    }
-                                }
-                            }
-                        }
-
-                        // Assumes IPv4: dest has 4 bytes, so a longer ipAddr would overflow it.
-                        byte[] cs = rtn.ipAddr.GetAddressBytes();
-                        byte[] ct = rtn.ipMask.GetAddressBytes();
-                        byte[] dest = new byte[4];
-
-                        for (int i = 0; i < cs.Length; i++)
-                        {
-                            dest[i] = (byte)(cs[i] | ~ct[i]);
-                        }
-                        rtn.ipBC = new IPAddress(dest);
-
-                        return rtn;
-                    }
-                }
-
-                static public int RSSI(string strSSID)
-                {
-                    // The return value is discarded; only the BSS scan below is used.
-                    NativeWifi.EnumerateConnectedNetworkSsids();
-                    IEnumerable<BssNetworkPack> aps = NativeWifi.EnumerateBssNetworks();
-
-                    // 0 is returned when the SSID is not seen; if it appears more than once, the
-                    // last access point's RSSI is used.
-                    int rtn = 0;
-                    foreach (var ap in aps)
-                    {
-                        if (ap.Ssid.ToString() == strSSID)
-                        {
-                            rtn = ap.Rssi;
-                        }
-                    }
-                    return rtn;
-                }
-            }
-
-            #endregion
-            #region "Common"
-
-            [DllImport("kernel32.dll")] private static extern IntPtr LoadLibrary(string dllToLoad);
-
-            [DllImport("kernel32.dll")] private static extern bool FreeLibrary(IntPtr hModule);
-
-
-            public enum eComTypes { RS232, FTDI, VISA, WIFI }
-
-            #endregion
+            return true;
         }
-
-        #region "Class Definition"
-
-        #region "Connection"
-
-        public class clsComConnect
+        public static bool strToInt(out int val, string str, int def, int min, int max)
         {
-            public string Name { get; set; } = "";
-            public string ShortName { get; set; } = "";
-            public string ConnectString { get; set; } = "";
-
-            public eComTypes comType { get; set; }
-
-            public int BPS { get; set; } = 19200;
-
-
-            public clsCom.clsIPdata IPdata { get; set; }
-
-            public ComboBox Cmb { get; set; }
-
-            public clsComConnect() { }
-
-            /// <summary>
-            /// With no selection only Cmb is set and the other fields keep their defaults.
-            /// </summary>
-            public clsComConnect(ComboBox cmb)
+            if (!int.TryParse(str, NumberStyles.Integer, CultureInfo.InvariantCulture, out val))
             {
-                if (cmb == null) return;
-
-                Cmb = cmb;
-
-                if (cmb.SelectedIndex < 0 || cmb.SelectedItem == null)
-                    return;
-
-                Copy((clsComConnect)cmb.SelectedItem);
-                Cmb = cmb;
+                val = def;
+                return false;
             }
-
-            public clsComConnect(clsComConnect comcon)
+            if (val < min || val > max)
             {
-                Copy(comcon);
+                val = Coerce(val, min, max);
+                return false;
             }
-
-            /// <summary>
-            /// Copies the reference fields Cmb and IPdata, so both objects then share those
-            /// instances. A null source resets only ConnectString and comType.
-            /// </summary>
-            public void Copy(clsComConnect? c)
-            {
-                if (c != null)
-                {
-                    BPS = c.BPS;
-                    ConnectString = c.ConnectString;
-                    Name = c.Name;
-                    ShortName = c.ShortName;
-                    comType = c.comType;
-                    Cmb = c.Cmb;
-                    IPdata = c.IPdata;
-                }
-                else
-                {
-                    ConnectString = "";
-                    comType = eComTypes.RS232;
-                }
-            }
-            /// <summary>
-            /// ComboBox shows this text for each item.
-            /// </summary>
-            public override string ToString()
-            {
-                return Name;
-            }
-
-
+            return true;
         }
-
+        /// <summary>
+        /// Reads true/false in any case and 1/0; false with def otherwise.
+        /// </summary>
+        public static bool strToBool(out bool val, string str, bool def)
+        {
+            switch ((str ?? "").Trim().ToLower())
+            {
+                case "true": case "1": val = true; return true;
+                case "false": case "0": val = false; return true;
+                default: val = def; return false;
+            }
+        }
+        /// <summary>
+        /// A number with or without a unit, e.g. "12.5", "12.5 mm" or "3mI"; without a unit it is
+        /// taken in def.
+        /// </summary>
+        public static bool strToUOM(out DistUOM val, string str, E_UOM def)
+        {
+            val = new DistUOM(0, def);
+            string s = (str ?? "").Trim();
+            int i = s.Length;
+            while (i > 0 && char.IsLetter(s[i - 1])) i--;
+            string unit = s.Substring(i);
+            if (unit != "" && !UOMtryStrEnum(unit, out val.UOM)) return false;
+            return strToDbl(out val.Scalar, s.Substring(0, i).Trim(), 0, double.MinValue, double.MaxValue);
+        }
+        /// <summary>
+        /// The value of the public property of that name, or null.
+        /// </summary>
+        public static object? strToProperty(object obj, string name)
+        {
+            return obj?.GetType().GetProperty(name)?.GetValue(obj);
+        }
+        /// <summary>
+        /// Drops quotes and control characters, trims, and cuts to maxLen.
+        /// </summary>
+        public static string strCln(string str, int maxLen)
+        {
+            if (str == null) return "";
+            string s = new string(str.Where(c => c != '"' && !char.IsControl(c)).ToArray()).Trim();
+            if (s.Length > maxLen) s = s.Substring(0, maxLen);
+            return s;
+        }
         #endregion
 
-        public class Packet
+        #region "Device replies"
+        /// <summary>
+        /// The tokens of one reply line, split on tabs, spaces, commas and '='; a double-quoted
+        /// text is one token without its quotes, "" giving an empty token.
+        /// </summary>
+        public static List<string> lineSplit(string line)
         {
-            public string Str;
-            public IPAddress IP;
-            public int Port;
-
-            /// <summary>
-            /// A null address becomes IPAddress.None, and -1 stands for "no port".
-            /// </summary>
-            public Packet(string str = "", IPAddress iP = null, int port = -1)
+            List<string> lst = new List<string>();
+            StringBuilder sb = new StringBuilder();
+            bool quoted = false, token = false;
+            foreach (char c in line ?? "")
             {
-                Str = str;
-                if (iP != null)
-                    IP = iP;
+                if (c == '"')
+                {
+                    quoted = !quoted;
+                    token = true;
+                }
+                else if (!quoted && (c == '\t' || c == ' ' || c == ',' || c == '=' || c == '\r' || c == '\n'))
+                {
+                    if (token) lst.Add(sb.ToString());
+                    sb.Clear();
+                    token = false;
+                }
                 else
-                    IP = IPAddress.None;
-                Port = port;
+                {
+                    sb.Append(c);
+                    token = true;
+                }
             }
-
-
-
+            if (token) lst.Add(sb.ToString());
+            return lst;
         }
+        /// <summary>
+        /// The int after key, 0 when the key or a number after it is missing.
+        /// </summary>
+        public static int keyToValInt(string key, List<string> lst)
+        {
+            int i = lst.IndexOf(key);
+            if (i < 0 || i + 1 >= lst.Count) return 0;
+            strToInt(out int val, lst[i + 1], 0, int.MinValue, int.MaxValue);
+            return val;
+        }
+        #endregion
 
+        #region "Numbers"
+        public static int Coerce(int val, int min, int max)
+        {
+            if (val < min) return min;
+            if (val > max) return max;
+            return val;
+        }
+        public static double Coerce(double val, double min, double max)
+        {
+            if (val < min) return min;
+            if (val > max) return max;
+            return val;
+        }
+        /// <summary>
+        /// True when b lies within percent of a.
+        /// </summary>
+        public static bool CompApprox(double a, double b, double percent)
+        {
+            return Math.Abs(a - b) <= Math.Abs(a) * percent / 100.0;
+        }
+        /// <summary>
+        /// The number with as many decimals as fit in len characters, padded on the left to len
+        /// when padLeft is set; forceSign puts '+' before positive numbers.
+        /// </summary>
+        public static string dblToFixedLen(double val, int len, bool padLeft = true, bool forceSign = false)
+        {
+            string s = val.ToString(CultureInfo.InvariantCulture);
+            if (!double.IsNaN(val) && !double.IsInfinity(val))
+            {
+                string sign = (val < 0) ? "-" : (forceSign ? "+" : "");
+                for (int dec = Math.Max(len, 0); dec >= 0; dec--)
+                {
+                    s = sign + Math.Abs(val).ToString("F" + dec, CultureInfo.InvariantCulture);
+                    if (s.Length <= len) break;
+                }
+            }
+            return padLeft ? s.PadLeft(len) : s;
+        }
+        /// <summary>
+        /// exact: the index of an equal value or -1; close: the index of the nearest value.
+        /// </summary>
+        public static int SelectClosestIndex(double[] arr, double val, ROUNDING rnd)
+        {
+            int idx = -1;
+            double best = double.MaxValue;
+            for (int i = 0; i < arr.Length; i++)
+            {
+                if (rnd == ROUNDING.exact)
+                {
+                    if (arr[i] == val) return i;
+                }
+                else if (Math.Abs(arr[i] - val) < best)
+                {
+                    best = Math.Abs(arr[i] - val);
+                    idx = i;
+                }
+            }
+            return idx;
+        }
+        public static void swap(ref double a, ref double b)
+        {
+            double t = a;
+            a = b;
+            b = t;
+        }
+        /// <summary>
+        /// Elements start to end inclusive; end -1 means the last.
+        /// </summary>
+        public static T[] SubArray<T>(T[] src, int start, int end)
+        {
+            if (end < 0) end = src.Length - 1;
+            if (end < start) return new T[0];
+            T[] rtn = new T[end - start + 1];
+            Array.Copy(src, start, rtn, 0, rtn.Length);
+            return rtn;
+        }
+        #endregion
+
+        #region "Cal tables"
+        /// <summary>
+        /// The near part of a cal table: from zero up to near, no zero point.
+        /// </summary>
+        public static List<DistUOM> calArrayUOM(DistUOM near, int cnt)
+        {
+            return calArrayUOM(new DistUOM(0, near.UOM), near, cnt, true, false, true);
+        }
+        /// <summary>
+        /// Distances from start to end in the start's unit, each step the 1-2-5 value that gives at
+        /// most cnt steps (the nearest one when stepRoundNearest is set). skipStart leaves start
+        /// out, includeEnd adds end when the steps miss it. An end not beyond start or a cnt of 0
+        /// gives no points.
+        /// </summary>
+        public static List<DistUOM> calArrayUOM(DistUOM start, DistUOM end, int cnt, bool skipStart, bool stepRoundNearest, bool includeEnd)
+        {
+            List<DistUOM> lst = new List<DistUOM>();
+            double s = start.Scalar, e = end.ToDbl(start.UOM);
+            if (cnt <= 0 || e <= s) return lst;
+            double step = step125((e - s) / cnt, stepRoundNearest);
+            if (!skipStart) lst.Add(new DistUOM(s, start.UOM));
+            double d = s;
+            for (int i = 1; (d = Math.Round(s + i * step, 9)) <= e; i++)
+                lst.Add(new DistUOM(d, start.UOM));
+            if (includeEnd && lst.Count > 0 && lst[lst.Count - 1].Scalar < e)
+                lst.Add(new DistUOM(e, start.UOM));
+            return lst;
+        }
+        /// <summary>
+        /// The 1, 2 or 5 times a power of ten at or above x, or the nearest one.
+        /// </summary>
+        static double step125(double x, bool nearest)
+        {
+            double p = Math.Pow(10, Math.Floor(Math.Log10(x)));
+            double[] steps = { 1 * p, 2 * p, 5 * p, 10 * p };
+            if (nearest) return steps.OrderBy(v => Math.Abs(v - x)).First();
+            return steps.First(v => v >= x * (1 - 1e-9));
+        }
+        #endregion
+
+        #region "Controls"
+        /// <summary>
+        /// The first control in the container and its children whose name starts with prefix and
+        /// ends with suffix, or null.
+        /// </summary>
+        public static Control? FindCntr(Control container, string prefix, string suffix)
+        {
+            foreach (Control c in container.Controls)
+            {
+                if (c.Name.StartsWith(prefix) && c.Name.EndsWith(suffix)) return c;
+                Control? found = FindCntr(c, prefix, suffix);
+                if (found != null) return found;
+            }
+            return null;
+        }
+        /// <summary>
+        /// All such controls, ordered by name.
+        /// </summary>
+        public static List<Control> FindControls(Control container, string prefix, string suffix = "")
+        {
+            List<Control> lst = new List<Control>();
+            addControls(container);
+            return lst.OrderBy(c => c.Name, StringComparer.Ordinal).ToList();
+
+            void addControls(Control parent)
+            {
+                foreach (Control c in parent.Controls)
+                {
+                    if (c.Name.StartsWith(prefix) && c.Name.EndsWith(suffix)) lst.Add(c);
+                    addControls(c);
+                }
+            }
+        }
+        /// <summary>
+        /// Green down to -60 dBm, yellow down to -75, red below or for no reading (0).
+        /// </summary>
+        public static void RSSItoColor(int rssi, Control? c)
+        {
+            if (c == null) return;
+            if (rssi == 0 || rssi < -75) c.BackColor = Colors.Red;
+            else if (rssi < -60) c.BackColor = Colors.Yellow;
+            else c.BackColor = Colors.Green;
+        }
+        /// <summary>
+        /// On Enter the box is left, so the display loop, which skips a focused box, takes the
+        /// typed value.
+        /// </summary>
+        public static void TextBox_KeyDown(object? sender, KeyEventArgs e)
+        {
+            if (e.KeyCode != Keys.Enter || sender is not Control c) return;
+            e.SuppressKeyPress = true;
+            c.Parent?.SelectNextControl(c, true, true, true, true);
+        }
+        /// <summary>
+        /// The largest font size, down to 6 pt, at which the text fits the control.
+        /// </summary>
+        public static void FontAutoSize(this Control c)
+        {
+            float size = Math.Max(6f, c.Height * 0.75f);
+            Size fit = new Size(c.Width - 4, c.Height - 2);
+            while (size > 6f)
+            {
+                using (Font f = new Font(c.Font.FontFamily, size, c.Font.Style))
+                {
+                    Size sz = TextRenderer.MeasureText(c.Text, f);
+                    if (sz.Width <= fit.Width && sz.Height <= fit.Height) break;
+                }
+                size -= 0.5f;
+            }
+            c.Font = new Font(c.Font.FontFamily, size, c.Font.Style);
+        }
         #endregion
     }
+}
