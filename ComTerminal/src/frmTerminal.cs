@@ -178,7 +178,7 @@ namespace ComTerminal
 
 			// Runs on every exit path: it closes the port, flushes buffered text and shows the
 			// final totals.
-			async Task<int> t(string msg = "", int rcode = 0)
+			async Task<int> Finish(string msg = "", int rcode = 0)
 			{
 				if (msg != "")
 					MessageBox.Show(msg);
@@ -194,12 +194,12 @@ namespace ComTerminal
 				// sessions, since txtTerm is not cleared on open.
 				cCnt = txtTerm.Text.Length;
 				lCnt = txtTerm.Text.Count(c => c == '\n');
-				var t = (int)(swTotal.ElapsedMilliseconds / 1000);
-				lblRate.Text = $"{lCnt} Lines {cCnt} Chars {t} sec";
+				var sec = (int)(swTotal.ElapsedMilliseconds / 1000);
+				lblRate.Text = $"{lCnt} Lines {cCnt} Chars {sec} sec";
 				return rcode;
 			}
 			if (!await com.Open())
-				return await t("com open failed");
+				return await Finish("com open failed");
 
 			btn.BackColor = Util.Colors.Green;
 
@@ -277,7 +277,7 @@ namespace ComTerminal
 				// system timer resolution.
 				await Task.Delay(1);
 			}
-			return await t();
+			return await Finish();
 		}
 		private async void btnOpenClose_Click(object sender, EventArgs e)
 		{
@@ -423,7 +423,7 @@ namespace ComTerminal
 				await Task.Delay(9);
 			}
 
-			int o(string msg = "", int rtn = -1)
+			int Finish(string msg = "", int rtn = -1)
 			{
 				if (msg != "")
 					MessageBox.Show(msg);
@@ -434,7 +434,7 @@ namespace ComTerminal
 			}
 
 			if (clsCom.WifiLoopState != Util.E_loopState.run)
-				return o("WiFi loop failed to start");
+				return Finish("WiFi loop failed to start");
 
 			// --- Loop -----
 
@@ -454,7 +454,7 @@ namespace ComTerminal
 					sw.Restart();
 				}
 			}
-			return o();
+			return Finish();
 		}
 		private void WiFiDataUpdate()
 		{

@@ -160,10 +160,10 @@ public class clsScope
             Com.Write("*IDN?");
             var ret = await Com.ReadLn(1500);
             // Any reply not naming this model closes the port and reports failure.
-            if (!ret.ToUpper().Contains("SDS804X")) return await hl("SDS804X init failed\r\n" + ret, false);
+            if (!ret.ToUpper().Contains("SDS804X")) return await Finish("SDS804X init failed\r\n" + ret, false);
         }
 
-        return await hl();
+        return await Finish();
   }
 
     #region "scopeMethod"
@@ -478,7 +478,7 @@ public class clsScope
     /// Shows a message when one is given, and closes the port on a failed result so a failed init
     /// leaves nothing open.
     /// </summary>
-    private async Task<bool> hl(string msg = "", bool rcode = true)
+    private async Task<bool> Finish(string msg = "", bool rcode = true)
     {
         if (msg != "")
             MessageBox.Show(msg);

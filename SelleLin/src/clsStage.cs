@@ -13,7 +13,7 @@ public class clsStage
     public static void cmbLoad(ComboBox cmb, E_stageType def = E_stageType.NEAT) { cmb.DataSource = Enum.GetValues(typeof(E_stageType)); cmb.SelectedItem = def; cmb.DropDownStyle = ComboBoxStyle.DropDownList; }
     public E_stageType StageType { get; set; } = E_stageType.AIR;
     public clsComConnect ComCon = new clsComConnect();
-    internal static int hn(string msg = "", int rcode = 0) { if (msg != "") { MessageBox.Show(msg); } return rcode; }
+    internal static int FinishMove(string msg = "", int rcode = 0) { if (msg != "") { MessageBox.Show(msg); } return rcode; }
     public clsCom Com { get; set; } = new clsCom();
     public async Task<bool> Init() { return await Init(ComCon, StageType); }
     public async Task<bool> Init(ComboBox cmbCom, ComboBox cmbType) { StageType = (E_stageType)Enum.Parse(typeof(E_stageType), cmbType.SelectedItem.ToString()); return await Init(cmbCom, StageType); }
@@ -32,7 +32,7 @@ public class clsStage
                 return true;
 
             case E_stageType.NEWPORT:
-                return await hm("newport init not ready", false);
+                return await Finish("newport init not ready", false);
 
             case E_stageType.AIR:
                 Com           = new clsCom(ComCon);
@@ -40,22 +40,22 @@ public class clsStage
 
             case E_stageType.NEAT:
                 Com           = new clsCom(ComCon);
-                if (!await Com.Open(9600)) return await hm("NEAT open failed", false);
+                if (!await Com.Open(9600)) return await Finish("NEAT open failed", false);
                 // NEAT setup is complete only when both "MED" and "MFD" are acknowledged with "*".
-                // On any failure the port is closed again through hm.
-                if (!(await Com.SendExpect("MED\r", "*", 1500)).rtn ) return await hm("NEAT init failed (-1)", false);
-                if (!(await Com.SendExpect("MFD\r", "*", 1500)).rtn ) return await hm("NEAT init failed (-2)", false);
-                return await hm("", true);
+                // On any failure the port is closed again through Finish.
+                if (!(await Com.SendExpect("MED\r", "*", 1500)).rtn ) return await Finish("NEAT init failed (-1)", false);
+                if (!(await Com.SendExpect("MFD\r", "*", 1500)).rtn ) return await Finish("NEAT init failed (-2)", false);
+                return await Finish("", true);
 
             case E_stageType.none:
-                return await hm("warning: stage was init with type=none", false);
+                return await Finish("warning: stage was init with type=none", false);
         }
     }
     /// <summary>
     /// This shows msg when it is non-empty and closes the port when rtn is false. It then returns
     /// rtn unchanged.
     /// </summary>
-    async Task<bool> hm(string msg = "", bool rtn = true) { if (msg != "") { MessageBox.Show(msg); } if (!rtn) { await Com.Close(); } return rtn; }
+    async Task<bool> Finish(string msg = "", bool rtn = true) { if (msg != "") { MessageBox.Show(msg); } if (!rtn) { await Com.Close(); } return rtn; }
     public async Task<bool> Home(bool Warn = true) { return await Home(Warn, new clsUOM.DistUOM(0, clsUOM.E_UOM.mI)); }
     public async Task<bool> Home(bool Warn, clsUOM.DistUOM MaxDist)
     {
@@ -183,31 +183,31 @@ public class clsStage
             case E_stageType.AIR:
                 // Return codes are 0 on success and non-zero per failure point. Callers tell the
                 // failures apart by the value only.
-                if (mI > 3000) return hn("max range exceeded", 1);
+                if (mI > 3000) return FinishMove("max range exceeded", 1);
                 if (double.IsNaN(rng_mI)) rng_mI = 3000;
                 var Waitms = (int)rng_mI * 15 + 2000;           // 15ms per mils + 2s for resampling.
                 // AIR targets are sent as mils times -1270 counts, so 100 mils becomes "MA -127000
                 // 3 1". HomeX sends the same command with 0.
                 var NI = (int)(mI * -1270);
                 var RS = await Com.SendExpect("MA " + NI.ToString("#######0") + " 3 1\r", "!", Waitms);
-                if (RS.rtn == false) return hn("stage did not respond -2", 2);
+                if (RS.rtn == false) return FinishMove("stage did not respond -2", 2);
                 AirX_mI = mI;
-                return hn("", 0);
+                return FinishMove("", 0);
 
             case E_stageType.NEAT:
-                if (mI > 2000) return hn("max range exceeded", 2);
+                if (mI > 2000) return FinishMove("max range exceeded", 2);
                 Waitms = (int)rng_mI * 7 + 1000;
                 // NEAT targets are sent as mils times -100, so 100 mils becomes "MA -10000". That
                 // is 2.54 mm, which ReadDist reads back as -25400 / -10000.
                 NI = (int)(mI * -100);
                 RS = await Com.SendExpect("MA " + NI.ToString("#######0") + "\r", "*", Waitms);
-                if (RS.rtn == false) return hn("stage not responding (-3)", 3);
+                if (RS.rtn == false) return FinishMove("stage not responding (-3)", 3);
                 {
                     var sw = Stopwatch.StartNew();
                     var rtn = await Wait(Waitms);
-                    if (!rtn) return hn("stage not responding", 4);
+                    if (!rtn) return FinishMove("stage not responding", 4);
                 }
-                return hn("", 0);
+                return FinishMove("", 0);
 
             case E_stageType.none:
                 {
@@ -217,25 +217,25 @@ public class clsStage
                 break;
         
         }
-        return hn();
+        return FinishMove();
     }
     public async Task<int> GotoMills(double mI) { return await GotoDist(mI, clsUOM.E_UOM.mI); }
 
-    internal static clsUOM.DistUOM ho(string msg = "") { if (msg != "") { MessageBox.Show(msg); } return new clsUOM.DistUOM(0, clsUOM.E_UOM.mm); }
+    internal static clsUOM.DistUOM FinishDist(string msg = "") { if (msg != "") { MessageBox.Show(msg); } return new clsUOM.DistUOM(0, clsUOM.E_UOM.mm); }
     public async Task<clsUOM.DistUOM> ReadDist()
     {
         switch (StageType)
         {
             default:
-                return ho();
+                return FinishDist();
 
             case E_stageType.none:
                 await Task.Delay(1);
-                return ho();
+                return FinishDist();
 
             case E_stageType.NEWPORT:
                 await Task.Delay(1);
-                return ho();
+                return FinishDist();
 
             case E_stageType.AIR:
                 return new clsUOM.DistUOM(AirX_mI, clsUOM.E_UOM.mI);
@@ -260,7 +260,7 @@ public class clsStage
                     }
                     cnt++;
                 };
-                if (cnt == 3) return ho("NEAT fmt error");
+                if (cnt == 3) return FinishDist("NEAT fmt error");
                 var s0 = TempS.Substring(0, TempS.Length - 2).Trim();
                 var s = s0.Substring(s0.IndexOf("E") + 1);
                 X_util.X_toInt(s, "");

@@ -39,7 +39,7 @@ namespace Base
 
       // Every exit goes through here so the port is always closed; an empty message means success
       // and shows no box.
-      async Task<int> ht(string msg = "", int rtn = 0)
+      async Task<int> Finish(string msg = "", int rtn = 0)
       {
         if (msg != "")
           MessageBox.Show(msg);
@@ -49,12 +49,12 @@ namespace Base
 
       // The null check never fires, because a value made by new is never null, so a bad port
       // surfaces only when Open fails.
-      if (com == null) return await ht("check com port", 1);
+      if (com == null) return await Finish("check com port", 1);
       // Sent before each probe to knock the device back to its menu; the 200 ms pause lets it
       // settle before "//1".
       byte[] menuOldA = { 127, 127, 127 };
 
-      if (!await com.Open(9600)) return await ht("open 9600 failed", 2);
+      if (!await com.Open(9600)) return await Finish("open 9600 failed", 2);
       com.WriteBA(menuOldA);
       await Task.Delay(200);
       if (!(await com.SendExpect("//1", "1:", 1500)).Item1)
@@ -65,28 +65,28 @@ namespace Base
         {
           // The sensor may still be at 19200 if an earlier dynamic setup left it there, so the
           // same two tries are repeated at that speed.
-          if (!await com.Open(19200)) return await ht("open 19200 failed", 2);
+          if (!await com.Open(19200)) return await Finish("open 19200 failed", 2);
           com.WriteBA(menuOldA);            //note: GRACE bug : sometimes the bin command leaving the device in state 1:2 !!
           await Task.Delay(200);
           if (!(await com.SendExpect("//1", "1:", 1500)).Item1)
           {
             com.WriteBA(menuOldA);            //note: GRACE bug : sometimes the bin command leaving the device in state 1:2 !!
             await Task.Delay(200);
-            if (!(await com.SendExpect("//1", "1:", 1500)).Item1) return await ht("Sensor not found", 3);
+            if (!(await com.SendExpect("//1", "1:", 1500)).Item1) return await Finish("Sensor not found", 3);
           }
         }
       }
       // Any other version ends setup with code 1, and every checkbox after this stays unticked.
       if (!(await com.SendExpect("/1v", "version:2.615", 2000)).Item1)
-        return await ht("downgrade to firmware 2.615", 1);
+        return await Finish("downgrade to firmware 2.615", 1);
       chkFW2_615.Checked = true;
       // Timestamps and binary output must be off, or replies won't match the expected text; each
       // gets a second try, and failure aborts.
       if (!(await com.SendExpect("/1y", "timestamp off", 1500)).Item1)
-        if (!(await com.SendExpect("/1y", "timestamp off", 1500)).Item1) return await ht("timestamp failed", 1);
+        if (!(await com.SendExpect("/1y", "timestamp off", 1500)).Item1) return await Finish("timestamp failed", 1);
       chkTSOff.Checked = true;
       if (!(await com.SendExpect("/1x", "binary mode off", 1500)).Item1)
-        if (!(await com.SendExpect("/1x", "binary mode off", 1500)).Item1) return await ht("binary mode failed", 1);
+        if (!(await com.SendExpect("/1x", "binary mode off", 1500)).Item1) return await Finish("binary mode failed", 1);
       chkBinaryOFF.Checked = true;
       // Temperature, RS232 force and gain are not required; a failure only leaves the box unticked
       // and setup goes on.
@@ -108,7 +108,7 @@ namespace Base
         chkAVG128.Checked = (await com.SendExpect("/j", "average=128:", 1000)).Item1;
         chkBPS19200.Checked = (await com.SendExpect("/b", "RS-232 speed=19.2Kbps:", 1000)).Item1;
       }
-      return await ht();
+      return await Finish();
     }
   }
 }
