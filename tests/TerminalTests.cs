@@ -135,7 +135,7 @@ namespace Tests
                     var cmb = C<ComboBox>(f, "cmbCom");
                     bool scanning = false;
                     cmb.BackColorChanged += (s, e) => scanning |= cmb.BackColor == Color.Yellow && cmb.Text == "Scanning...";
-                    Click(f, "txtComScan");
+                    Click(f, "btnComScan");
                     Assert.True(await Ui.Until(() => cmb.BackColor != Color.Yellow, 20000));
                     Assert.True(scanning);
                     var items = cmb.Items.Cast<object>().Select(i => i.ToString()).ToList();

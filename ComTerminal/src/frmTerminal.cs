@@ -157,7 +157,7 @@ namespace ComTerminal
 			com.WriteBA(ba);
 		}
 
-		private async void txtComScan_Click(object sender, EventArgs e)
+		private async void btnComScan_Click(object sender, EventArgs e)
 		{
 			await ComUtil.FindComsAsync();
 		}

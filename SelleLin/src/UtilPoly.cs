@@ -142,8 +142,8 @@ namespace SelleLin
             int count = d.Count();
             double s_sq = 0;
             double s_sq_sum = 0;
-            var Result3_a = d.Sum();
-            s_sq = Result3_a * Result3_a;
+            var d_sum = d.Sum();
+            s_sq = d_sum * d_sum;
             for (int i = 0; i < d.Count(); i++)
             {
                 s_sq_sum += Math.Pow(d[i], 2);
@@ -151,9 +151,9 @@ namespace SelleLin
             
             // Sample standard deviation of the residuals, dividing by count-1, so a single point
             // divides zero by zero.
-            var Result3_b = Math.Sqrt((s_sq_sum - s_sq / count) / (count - 1));
+            var s_dev = Math.Sqrt((s_sq_sum - s_sq / count) / (count - 1));
             // Dividing by √count turns the spread into the standard error of the mean residual.
-            return Result3_b / Math.Sqrt(count);
+            return s_dev / Math.Sqrt(count);
         }
     }
 }

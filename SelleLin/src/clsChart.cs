@@ -82,12 +82,12 @@ namespace SelleLin
                     tsmReg.DropDownItems.Add("Far Reg Range End", null, FarRegEnd_Click);
                     cmsCalScan.Items.Add(tsmReg);
 
-                    ToolStripMenuItem tmsPoly = new ToolStripMenuItem("Poly Range");
-                    tmsPoly.DropDownItems.Add("Near Poly Range Start", null, NearPolyStart_Click);
-                    tmsPoly.DropDownItems.Add("Near Poly Range End", null, NearPolyEnd_Click);
-                    tmsPoly.DropDownItems.Add("Far Poly Range Start", null, FarPolyStart_Click);
-                    tmsPoly.DropDownItems.Add("Far Poly Range End", null, FarPolyEnd_Click);
-                    cmsCalScan.Items.Add(tmsPoly);
+                    ToolStripMenuItem tsmPoly = new ToolStripMenuItem("Poly Range");
+                    tsmPoly.DropDownItems.Add("Near Poly Range Start", null, NearPolyStart_Click);
+                    tsmPoly.DropDownItems.Add("Near Poly Range End", null, NearPolyEnd_Click);
+                    tsmPoly.DropDownItems.Add("Far Poly Range Start", null, FarPolyStart_Click);
+                    tsmPoly.DropDownItems.Add("Far Poly Range End", null, FarPolyEnd_Click);
+                    cmsCalScan.Items.Add(tsmPoly);
 
                     cmsCalScan.Items.Add(new ToolStripSeparator());
                     cmsCalScan.Items.Add("zoom 100%", null, Zoom100_Click);
@@ -113,7 +113,7 @@ namespace SelleLin
         /// </summary>
         public static Series TemplateCalScan(string name, Color color, ChartDashStyle style = ChartDashStyle.Solid)
         {
-            Series s5 = new Series
+            return new Series
             {
                 Name = name,
                 BorderColor = color,
@@ -129,7 +129,6 @@ namespace SelleLin
                 XValueType = ChartValueType.Double,
                 YValueType = ChartValueType.Double
             };
-            return s5;
         }
         /// <summary>
         /// A data-bound calibration line. The X and Y members map to DataTable columns "Distance"
@@ -137,7 +136,7 @@ namespace SelleLin
         /// </summary>
         public static Series TemplateCal(string name, Color color, ChartDashStyle style = ChartDashStyle.Solid)
         {
-            Series s5 = new Series
+            return new Series
             {
                 Name = name,
                 BorderColor = color,
@@ -156,12 +155,11 @@ namespace SelleLin
                 YValueMembers = "Signal",
                 IsVisibleInLegend = false,
             };
-            return s5;
         }
 
         public static Series TemplateScope(string name, Color color )
         {
-            Series s5 = new Series
+            return new Series
             {
                 Name = name,
                 BorderColor = color,
@@ -177,13 +175,12 @@ namespace SelleLin
                 XValueType = ChartValueType.Double,
                 YValueType = ChartValueType.Double
             };
-            return s5;
         }
 
 
         public static Series TemplatePolar(string name, Color color, ChartDashStyle style = ChartDashStyle.Solid)
         {
-            Series s5 = new Series
+            return new Series
             {
                 Name = name,
                 BorderColor = color,
@@ -199,7 +196,6 @@ namespace SelleLin
                 XValueType = ChartValueType.Double,
                 YValueType = ChartValueType.Double
             };
-            return s5;
         }
 
 
@@ -799,7 +795,7 @@ namespace SelleLin
         public MinMaxPtsRtn MinMaxPts()
         {
             MinMaxPtsRtn r = new MinMaxPtsRtn();
-            double xmax, ymax;
+            double xmax, ymax, xmin, ymin;
 
             foreach (Series s in Cht.Series)
             {
@@ -810,11 +806,11 @@ namespace SelleLin
                 if (ymax > r.Ymax) r.Ymax = ymax;
 
 
-                xmax = s.Points.Min(o => o.XValue);
-                ymax = s.Points.Min(o => o.YValues[0]);
+                xmin = s.Points.Min(o => o.XValue);
+                ymin = s.Points.Min(o => o.YValues[0]);
 
-                if (xmax <  r.Xmin) r.Xmin = xmax;
-                if (ymax < r.Ymin) r.Ymin = ymax;
+                if (xmin <  r.Xmin) r.Xmin = xmin;
+                if (ymin < r.Ymin) r.Ymin = ymin;
 
             }
 

@@ -54,7 +54,7 @@ namespace SelleLin
             double peakRanV = 0;
             double peakAdjV = 0;
             int idxRan = 0;
-            int idxAjd = 0;
+            int idxAdj = 0;
 
             txtRan.Text = "";
             txtAdj.Text = "";
@@ -89,7 +89,7 @@ namespace SelleLin
                 if (pnt.AdjV > peakAdjV)
                 {
                     peakAdjV = pnt.AdjV;
-                    idxAjd = i;
+                    idxAdj = i;
                 }
 
 
@@ -111,7 +111,7 @@ namespace SelleLin
 
             txtRan.Text = $"peak V ={peakRanV:F4}V @ {lstOTpnt[idxRan].X.ToStr(clsUOM.E_UOM.mI,4)}";
 
-            txtAdj.Text = $"peak V ={peakAdjV:F4}V @ {lstOTpnt[idxAjd].X.ToStr(clsUOM.E_UOM.mI,4)}";
+            txtAdj.Text = $"peak V ={peakAdjV:F4}V @ {lstOTpnt[idxAdj].X.ToStr(clsUOM.E_UOM.mI,4)}";
 
 
 
@@ -140,7 +140,7 @@ namespace SelleLin
         {
 
             double peakVoltage = 0;
-            double valleyVoltage = 0;
+            double maxVoltgain = 0;
 
             if (lstOTpnt.Count == 0)
                 return false;
@@ -161,19 +161,18 @@ namespace SelleLin
                     peakVoltage = pnt.AdjV;
                 }
 
-                // Despite the variable name, this tracks the largest Adj/Ran ratio.
                 double voltgain = pnt.AdjV / pnt.RanV;
 
-                if (pnt.RanV != 0 && voltgain > valleyVoltage)
+                if (pnt.RanV != 0 && voltgain > maxVoltgain)
                 {
-                    valleyVoltage = voltgain;
+                    maxVoltgain = voltgain;
                 }
             }
 
             for (int i = 0; i < lstOTpnt.Count; i++)
             {
                 clsOTpnt pnt = lstOTpnt[i];
-                pnt.RcV = pnt.RanV == 0 ? 0 : peakVoltage/valleyVoltage * (pnt.AdjV / pnt.RanV);
+                pnt.RcV = pnt.RanV == 0 ? 0 : peakVoltage/maxVoltgain * (pnt.AdjV / pnt.RanV);
             }
 
 
