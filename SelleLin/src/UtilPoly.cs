@@ -2,7 +2,6 @@ using MathNet.Numerics.LinearAlgebra.Double;
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using static System.Windows.Forms.VisualStyles.VisualStyleElement;
 
 namespace SelleLin
 {

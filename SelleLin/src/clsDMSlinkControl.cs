@@ -1,7 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Drawing.Imaging;
-using System.IO.Ports;
 using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
 using System.Linq;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms.DataVisualization.Charting;
 using System.Windows.Forms;
-using SelleLin;
 
 
 

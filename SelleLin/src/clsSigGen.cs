@@ -1,6 +1,5 @@
 using System.Globalization;
 using System.Windows.Forms.DataVisualization.Charting;
-using static SelleLin.clsScope;
 namespace SelleLin;
 
 public class clsSigGen
