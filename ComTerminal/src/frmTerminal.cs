@@ -21,12 +21,6 @@ namespace ComTerminal
 			// number text boxes
 			var tbs = Util.FindControls(this, "txtTX", "");
 
-			var lstSend = new List<string>();
-			foreach (var tb in tbs)
-			{
-				lstSend.Add(tb.Name);
-			}
-
 			foreach (var tb in tbs)
 			{
 				// Removing the handler before adding it keeps a repeated call from attaching it
@@ -92,9 +86,8 @@ namespace ComTerminal
 					lstSend.Add(item.IP);
 				}
 
-				foreach (var IPbase in clsCom.dicWiFiRx.Values)
+				foreach (var i in clsCom.dicWiFiRx.Values)
 				{
-					var i = IPbase;
 					if (i is null)
 						continue;
 					// With nothing selected in the list, the message goes to every discovered

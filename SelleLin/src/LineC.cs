@@ -373,8 +373,8 @@ namespace SelleLin
 
             // Closed-form least squares. If all X values are equal, the denominator is zero and
             // the result is Infinity or NaN.
-            rtn.Slope = ((double)Count * sumXY - sumX * sumY) / ((double)Count * sumXX - Math.Pow(sumX, 2));
-            rtn.Yint = (sumY * sumXX - sumX * sumXY) / ((double)Count * sumXX - Math.Pow(sumX, 2));
+            rtn.Slope = (Count * sumXY - sumX * sumY) / (Count * sumXX - Math.Pow(sumX, 2));
+            rtn.Yint = (sumY * sumXX - sumX * sumXY) / (Count * sumXX - Math.Pow(sumX, 2));
 
 
             //Regression Error check and shortening of pts

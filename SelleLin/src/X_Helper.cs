@@ -117,7 +117,7 @@ namespace SelleLin
     public static TagLbl X_getTagLbl(this Label c)
       {
       if (c.Tag != null) { return (TagLbl)c.Tag; }
-      c.Tag = (object)new TagLbl();
+      c.Tag = new TagLbl();
       TagLbl tag = (TagLbl)c.Tag;
 
       tag.TextDef = c.Text;
@@ -144,7 +144,7 @@ namespace SelleLin
     public static TagTrb X_getTagTrb(this TrackBar c, NumericUpDown? num = null)
       {
       if (c.Tag != null) { return (TagTrb)c.Tag; }
-      c.Tag = (object)new TagTrb();
+      c.Tag = new TagTrb();
       TagTrb tag = (TagTrb)c.Tag;
 
       // Without num the tag is still stored, so later calls return a tag whose num is unset.
@@ -191,7 +191,7 @@ namespace SelleLin
       TrackBar? trb = (TrackBar?)num.Tag;
 
       if (trb == null) { return; }
-      if ((int)trb.Value == num.Value) { return; }
+      if (trb.Value == num.Value) { return; }
       // Decimal value is truncated to int, e.g. 3.7 moves the trackbar to 3.
       trb.Value = (int)num.Value;
       }
@@ -224,7 +224,7 @@ namespace SelleLin
     public static TagPrb X_getTagPrb(this ProgressBar c, Label? lbl = null, string pre = "", string suf = "")
       {
       if (c.Tag != null) { return (TagPrb)c.Tag; }
-      c.Tag = (object)new TagPrb();
+      c.Tag = new TagPrb();
       TagPrb tag = (TagPrb)c.Tag;
 
       tag.lbl = lbl;
@@ -288,7 +288,7 @@ namespace SelleLin
         }
 
       return (false, default);
-      }//XTryPeek
+      }//X_TryPeek
 
 
     /// <summary>
@@ -332,7 +332,7 @@ namespace SelleLin
       if (b >= 'a' && b <= 'f') { return b - 'a' + 10; }
       if (b >= 'A' && b <= 'F') { return b - 'A' + 10; }
       return 0;
-      } //HexToInt8
+      } //X_HexToInt
 
     /// <summary>
     /// Drops the oldest items until at most maxSize remain; the default 0 empties the queue.
@@ -412,14 +412,12 @@ namespace SelleLin
       // loop.
       if (txt.Focused) { return false; }
 
-      string tmp = txt.Text;
       // The text is parsed and limited to Min..Max, with the current ValW as fallback, then
       // written back to both the config value and the box.
-      strToDbl(out double d, tmp, val.ValW, val.Min, val.Max);
+      strToDbl(out double d, txt.Text, val.ValW, val.Min, val.Max);
       val.ValW = d;
 
-      tmp = d.ToString();
-      txt.Text = tmp;
+      txt.Text = d.ToString();
 
       return true;
       }
@@ -428,12 +426,10 @@ namespace SelleLin
       {
       if (txt.Focused) { return false; }
 
-      string tmp = txt.Text;
-      strToInt(out int d, tmp, val.ValW, val.Min, val.Max);
+      strToInt(out int d, txt.Text, val.ValW, val.Min, val.Max);
       val.ValW = d;
 
-      tmp = d.ToString();
-      txt.Text = tmp;
+      txt.Text = d.ToString();
 
       return true;
       }

@@ -346,7 +346,7 @@ namespace SelleLin
 					pnts.Add(pnt);
 				}
 			}
-			Pnts = pnts.ToList();
+			Pnts = pnts;
 			return true;
 		}
 	}

@@ -481,13 +481,9 @@ namespace SelleLin
         public void DisplayCal(clsCalTable calTbl, clsUOM.E_UOM uom,  Control txtGain = null, Control txtRCgain = null, Control txtSlot = null,
             Control txtDescr = null, Control txtCh = null) 
         {
-            // The temporary table built here is not kept. This path only clears the chart.
+            // With no table or points this path only clears the chart.
             if (calTbl == null || calTbl.Pnts == null)
             {
-                clsCalTable ct = new clsCalTable();
-                ct.toDT(uom);
-
-
                 Cht.DataSource = null;
                 Cht.Series.Clear();
 

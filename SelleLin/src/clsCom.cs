@@ -157,8 +157,7 @@ namespace SelleLin
             // fresh traffic each start.
             dicWiFiRx.Clear();
             ComUtil.clsWifi cw = ComUtil.clsWifi.Load();
-            UdpClient udp;
-            udp = null;
+            UdpClient udp = null;
             if (cw.strSSID == "" || cw.ipAddr == IPAddress.None)
             {
                 return await teardown("network SSID and IP not found");
@@ -189,12 +188,7 @@ namespace SelleLin
                     UdpReceiveResult rx;
                     try { rx = await udp.ReceiveAsync(); }  // no timeout  so must check avail is > 0 first
                     catch (SocketException e) { return await fail(e); }
-                    Packet P = new Packet("", null, -1)
-                    {
-                        IP = rx.RemoteEndPoint.Address,
-                        Port = rx.RemoteEndPoint.Port,
-                        Str = Encoding.ASCII.GetString(rx.Buffer).Trim()
-                    };
+                    Packet P = new Packet(Encoding.ASCII.GetString(rx.Buffer).Trim(), rx.RemoteEndPoint.Address, rx.RemoteEndPoint.Port);
                     // An unknown sender is registered only once it answers with a "getConfig ..."
                     // line carrying a non-zero serial; until then each packet from it triggers
                     // another getConfig request and is dropped.
@@ -421,8 +415,7 @@ namespace SelleLin
                             // Reads are capped at the 9999-byte buffer size; any rest is picked up
                             // on the next pass.
                             if (bytesAvail > 9999) bytesAvail = 9999;
-                            int br = await com.BaseStream.ReadAsync(bA, 0, (int)bytesAvail);
-                            bytesRead = (uint)br;
+                            bytesRead = (uint)await com.BaseStream.ReadAsync(bA, 0, (int)bytesAvail);
                             ProcessRx(ref bA, ref bytesRead,ref sb);
                         }
                         else

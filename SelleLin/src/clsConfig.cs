@@ -25,13 +25,12 @@ namespace SelleLin
         }
         public (string, clsConfigVal)[] allProperties()
         {
-            object obj = this;
             List<(string, clsConfigVal)> props = new List<(string, clsConfigVal)>();
-            PropertyInfo[] propInfo = obj.GetType().GetProperties();
+            PropertyInfo[] propInfo = GetType().GetProperties();
             for (int i = 0; i < propInfo.Length; i++)
             {
 
-                clsConfigVal cv = propInfo[i].GetValue(obj) as clsConfigVal;
+                clsConfigVal cv = propInfo[i].GetValue(this) as clsConfigVal;
                 if (cv != null) props.Add((propInfo[i].Name, cv));
             }
             return props.ToArray();
@@ -72,7 +71,6 @@ namespace SelleLin
             string? str;
             foreach ((string, clsConfigVal) cp in ConfigProps)
             {
-                str = cp.Item1;
                 clsConfigVal cv = cp.Item2;
                 if ((cv.Avail) && (cv.Synched() == false) && (cv.Factory == factory))
                 {
@@ -88,7 +86,7 @@ namespace SelleLin
                         else
                             sb.Append("setConfig");
                     }
-                    sb.Append(" " + cp.Item1 + " " + cv.getValstr(true));
+                    sb.Append(str);
                 }
             }
             // The last line is always added, so with nothing pending the result is one line

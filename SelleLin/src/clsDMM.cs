@@ -101,7 +101,7 @@ namespace SelleLin
         }
 
       return await Finish("");
-      } //DMM_Init
+      } //Init
 
     //-----------------------
     private async Task<double> GetVoltMeterS3055(bool waitStabil = false)

@@ -70,8 +70,8 @@ namespace SelleLin
 
                 // Scales the ADC counts to the 0 to 4.1 V range of a 24-bit full scale (0xffffff).
                 // For example, 0x800000 gives about 2.05 V.
-                pnt.RanV = 4.1 / (double)0xffffff * pnt.RanAdc;
-                pnt.AdjV = 4.1 / (double)0xffffff * pnt.AdjAdc;
+                pnt.RanV = 4.1 / 0xffffff * pnt.RanAdc;
+                pnt.AdjV = 4.1 / 0xffffff * pnt.AdjAdc;
 
                 // Gain correction where K=20 leaves the value unchanged; K=40 doubles it.
                 pnt.RanV = pnt.RanV * (ranK / 20.0);

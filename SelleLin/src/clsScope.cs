@@ -431,9 +431,7 @@ public class clsScope
 
         for (int i = 0; i < data.Length; i++)
         {
-            double x = i;
-            double d = data[i];
-            srs_org.Points.AddXY(x, d);
+            srs_org.Points.AddXY(i, data[i]);
         }
         cht.ClearChart();
         cht.AddSeries(srs_org);

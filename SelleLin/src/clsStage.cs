@@ -203,7 +203,6 @@ public class clsStage
                 RS = await Com.SendExpect("MA " + NI.ToString("#######0") + "\r", "*", Waitms);
                 if (RS.rtn == false) return FinishMove("stage not responding (-3)", 3);
                 {
-                    var sw = Stopwatch.StartNew();
                     var rtn = await Wait(Waitms);
                     if (!rtn) return FinishMove("stage not responding", 4);
                 }
@@ -252,7 +251,7 @@ public class clsStage
                     var rs = await Com.SendExpect("RE\r", "*", 2000);
                     if (rs.rtn == true)
                     {
-                        if (rs.rtn == true && rs.R1.Length >= 3 && (rs.R1.Contains("E")))
+                        if (rs.R1.Length >= 3 && (rs.R1.Contains("E")))
                         {
                             TempS = rs.R1;
                             break;
@@ -263,7 +262,6 @@ public class clsStage
                 if (cnt == 3) return FinishDist("NEAT fmt error");
                 var s0 = TempS.Substring(0, TempS.Length - 2).Trim();
                 var s = s0.Substring(s0.IndexOf("E") + 1);
-                X_util.X_toInt(s, "");
                 // The reply's digits after the last "E", with the two trailing characters dropped,
                 // are divided by -10000 to give mm, so a reading of -254000 gives 25.4 mm. The
                 // sign is the inverse of the one applied by GotoDist.
